@@ -170,6 +170,18 @@ namespace ACtrls
 				public uint cLeds;
 			}
 
+			// Supports structure
+			internal struct NLED_SUPPORTS_INFO
+			{
+				public uint LedNum;
+				public Int32 lCycleAdjust;
+				public bool fAdjustTotalCycleTime;
+				public bool fAdjustOnTime;
+				public bool fAdjustOffTime;
+				public bool fMetaCycleOn;
+				public bool fMetaCycleOff;
+			}
+
 			// Settings structure
 			internal struct NLED_SETTINGS_INFO
 			{

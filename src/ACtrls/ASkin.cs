@@ -22,7 +22,7 @@ namespace ACtrls
 		{
 			get
 			{
-				return Path.GetDirectoryName(Assembly.GetCallingAssembly().GetName().CodeBase );
+				return Path.GetDirectoryName(Assembly.GetCallingAssembly().Location );
 			}
 		}
 		

@@ -90,6 +90,20 @@ namespace ACtrls
         InterpolationHintBicubic
     }
 
+    public enum PixelFormatID : int
+    {
+        PixelFormatDontCare = 0
+    }
+
+    [ComImport, ComVisible(true), InterfaceType(ComInterfaceType.InterfaceIsIUnknown),
+Guid("327ABDA7-072B-11D3-9D7B-0000F81EF32E")]
+    public interface IImagingFactory
+    {
+        uint CreateImageFromStream();
+        uint CreateImageFromFile(string filename, out IImage image);
+        uint CreateImageFromBuffer(byte[] buffer, uint size, BufferDisposalFlag disposalFlag, out IImage image);
+    }
+
     [StructLayout(LayoutKind.Sequential)]
     public struct ImageInfo
     {
@@ -123,6 +137,7 @@ Guid("327ABDA9-072B-11D3-9D7B-0000F81EF32E")]
         uint GetPhysicalDimension(out Size size);
         uint GetImageInfo(out ImageInfo info);
         uint SetImageFlags(uint flags);
+        uint Draw(IntPtr hdc, ref Rectangle dstRect, object srcRect);
         uint PushIntoSink();
         uint GetThumbnail(uint thumbWidth, uint thumbHeight, out IImage thumbImage);
     }

@@ -48,7 +48,7 @@ namespace GProfile
         {
             get
             {
-                return Path.GetDirectoryName(System.Reflection.Assembly.GetCallingAssembly().GetName().CodeBase);
+                return Path.GetDirectoryName(System.Reflection.Assembly.GetCallingAssembly().Location);
             }
         }
         #region EnDecrypt
@@ -117,7 +117,7 @@ namespace GProfile
                 {
                     try
                     {
-                        Variables.PIN = decrypt3des(Variables.PIN.Trim(), "");
+                        Variables.PIN = decrypt3des(Variables.PIN.Trim(), "PIN_KEY_SEED_PLACEHOLDER");
                     }
                     catch
                     {

@@ -1,7 +1,7 @@
 namespace GProfile
 {
     using ACtrls;
-    using AProfile;
+    using static AProfile;
     using System;
     using System.Drawing;
     using System.Net;

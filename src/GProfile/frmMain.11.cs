@@ -7,7 +7,7 @@ using Microsoft.Win32;
 using System.Text;
 using GProfile;
 using ACtrls;
-using ACtrls.ADropDown;
+using static ACtrls.ADropDown;
 
 namespace GProfile
 {

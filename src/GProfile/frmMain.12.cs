@@ -81,8 +81,8 @@ namespace GProfile
 
             Server = new GProfileSvc.ANetworkServer(19848);
             Server.OnCommandReceived += new CommandReceived(Server_OnCommandReceived);
-            ag += new EventHandler(frmMain_OnRefresh);
-            ah += new EventHandler(frmMain_OnAllRefresh);
+            OnRefresh += new EventHandler(frmMain_OnRefresh);
+            OnAllRefresh += new EventHandler(frmMain_OnAllRefresh);
             tmrStart.Enabled = true;
         }
 
@@ -125,7 +125,7 @@ namespace GProfile
                     // repaint is marshalled with Invoke. Errors during shutdown are swallowed.
                     try
                     {
-                        Invoke(ah, new object[0]);
+                        Invoke(OnAllRefresh);
                     }
                     catch { }
                 }

@@ -7,7 +7,6 @@ using System.Threading;
 using System.Diagnostics;
 
 using ACtrls;
-using ANetwork;
 using ABmp;
 
 using GapiDrawNet;
@@ -746,7 +745,7 @@ namespace GProfile
                 // closing, are ignored so the loop ends quietly.
                 try
                 {
-                    this.Invoke(ag);  
+                    this.Invoke(OnRefresh);  
                 }
                 catch { }
 
@@ -778,7 +777,7 @@ namespace GProfile
                 AForm.MouseMoveTop = 0;                
                 try
                 {
-                    this.Invoke(ag);
+                    this.Invoke(OnRefresh);
                 }
                 catch { }
                 ThreadScroll = false;
@@ -812,7 +811,7 @@ namespace GProfile
                     }
                     try
                     {
-                        this.Invoke(ag);
+                        this.Invoke(OnRefresh);
                     }
                     catch { }
                     Thread.Sleep(Variables.RefreshRate);
@@ -841,7 +840,7 @@ namespace GProfile
                         }
                         try
                         {
-                            this.Invoke(ag);
+                            this.Invoke(OnRefresh);
                         }
                         catch { }
                         Thread.Sleep(Variables.RefreshRate);
@@ -851,7 +850,7 @@ namespace GProfile
             }
             try
             {
-                this.Invoke(ag);
+                this.Invoke(OnRefresh);
             }
             catch { }
 
@@ -900,6 +899,7 @@ namespace GProfile
             Wallpaper = ASkin.InitWallpaper(Variables.Wallpaper, false, false);
 
             LoadMain();
+            FadeOut = false;
 
             tmrLoadProfiles.Enabled = true;
             Invalidate();

@@ -1,7 +1,7 @@
 namespace GProfile
 {
     using ACtrls;
-    using ACtrls.ADropDown;
+    using static ACtrls.ADropDown;
     using Microsoft.WindowsMobile.Forms;
     using Microsoft.WindowsMobile.PocketOutlook;
     using System;

@@ -194,15 +194,15 @@ namespace GProfile
 				// matching profAddEdit.Volume, and all three share a single handler.
 				chkNormal = new AIconChkBox();
 				chkNormal.Icon = ASkin.PNGFromFile("add\\normal");
-				chkNormal.Checked = profAddEdit.Volume == AProfile.VolStates.Normal;
+				chkNormal.Checked = profAddEdit.Volume == (int)AProfile.EVolume.Normal;
 				chkNormal.CheckedChanged += new AIconChkBox.CheckedChangedHandler(chkVolume_CheckedChanged);
 				chkMute = new AIconChkBox();
 				chkMute.Icon = ASkin.PNGFromFile("add\\mute");
-				chkMute.Checked = profAddEdit.Volume == AProfile.VolStates.Mute;
+				chkMute.Checked = profAddEdit.Volume == (int)AProfile.EVolume.Muted;
 				chkMute.CheckedChanged += new AIconChkBox.CheckedChangedHandler(chkVolume_CheckedChanged);
 				chkVibration = new AIconChkBox();
 				chkVibration.Icon = ASkin.PNGFromFile("add\\vibration");
-				chkVibration.Checked = profAddEdit.Volume == AProfile.VolStates.Vibration;
+				chkVibration.Checked = profAddEdit.Volume == (int)AProfile.EVolume.Vibration;
 				chkVibration.CheckedChanged += new AIconChkBox.CheckedChangedHandler(chkVolume_CheckedChanged);
 
 				lblSystemVolume = new ALabel();

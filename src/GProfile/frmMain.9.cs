@@ -128,44 +128,44 @@ namespace GProfile
 			lblItemsOnQS.Owner = this;
 			lblItemsOnQS.AutoSize = true;
 			lblItemsOnQS.Font = stdFont;
-			lblItemsOnQS.VAlign = GProfile.ACtrls.TextVAlignment.Middle;
+			lblItemsOnQS.VAlign = ACtrls.TextVAlignment.Middle;
             lblItemsOnQS.Text = Variables.Languages[115];
             
-            chkQSBT = new GProfile.ACtrls.AChkBox();
+            chkQSBT = new ACtrls.AChkBox();
             chkQSBT.Owner = this;
             chkQSBT.Text = Variables.Languages[26];
             chkQSBT.Checked = Variables.QSBT;
-            chkQSBT.CheckedChanged += new GProfile.ACtrls.AChkBox.CheckedChangedHandler(chkQSItems_CheckedChanged);
+            chkQSBT.CheckedChanged += new ACtrls.AChkBox.CheckedChangedHandler(chkQSItems_CheckedChanged);
 			
-			chkQSWifi = new GProfile.ACtrls.AChkBox();
+			chkQSWifi = new ACtrls.AChkBox();
             chkQSWifi.Owner = this;
             chkQSWifi.Text = Variables.Languages[25];
             chkQSWifi.Checked = Variables.QSWifi;
-            chkQSWifi.CheckedChanged += new GProfile.ACtrls.AChkBox.CheckedChangedHandler(chkQSItems_CheckedChanged);
+            chkQSWifi.CheckedChanged += new ACtrls.AChkBox.CheckedChangedHandler(chkQSItems_CheckedChanged);
 			
-			chkQSData = new GProfile.ACtrls.AChkBox();
+			chkQSData = new ACtrls.AChkBox();
             chkQSData.Owner = this;
             chkQSData.Text = Variables.Languages[28];
             chkQSData.Checked = Variables.QSData;
-			chkQSData.CheckedChanged+=new GProfile.ACtrls.AChkBox.CheckedChangedHandler(chkQSItems_CheckedChanged);
+			chkQSData.CheckedChanged+=new ACtrls.AChkBox.CheckedChangedHandler(chkQSItems_CheckedChanged);
 			
-            chkQSPhone = new GProfile.ACtrls.AChkBox();
+            chkQSPhone = new ACtrls.AChkBox();
             chkQSPhone.Owner = this;
             chkQSPhone.Text = Variables.Languages[27];
             chkQSPhone.Checked = Variables.QSPhone;
-            chkQSPhone.CheckedChanged += new GProfile.ACtrls.AChkBox.CheckedChangedHandler(chkQSItems_CheckedChanged);
+            chkQSPhone.CheckedChanged += new ACtrls.AChkBox.CheckedChangedHandler(chkQSItems_CheckedChanged);
             
             // This flag must be set before PosOptions runs. PosOptions returns without doing any
             // layout while btnLeft is null or this flag is false.
             sSettings.Loaded = true;
 
-			lblLang = new GProfile.ACtrls.ALabel();
+			lblLang = new ACtrls.ALabel();
 			lblLang.Owner = this;
 			lblLang.Font = stdFont;
 			lblLang.AutoSize = true;
             lblLang.Text = Variables.Languages[109];
             
-            cmbLang = new GProfile.ACtrls.ADropDown();
+            cmbLang = new ACtrls.ADropDown();
 			cmbLang.Owner = this;
 			
 			// read in languages
@@ -244,13 +244,13 @@ namespace GProfile
                     }
                 }
             }
-			cmbLang.SelectedIndexChanged+=new GProfile.ACtrls.ADropDown.SelectedIndexChangedHandler(cmbLang_SelectedIndexChanged);
-			cmbLang.MouseUp += new GProfile.ACtrls.AControl.MouseUpHandler(drp_MouseUp);
+			cmbLang.SelectedIndexChanged+=new ACtrls.ADropDown.SelectedIndexChangedHandler(cmbLang_SelectedIndexChanged);
+			cmbLang.MouseUp += new ACtrls.AControl.MouseUpHandler(drp_MouseUp);
 
-            lblLangDesc = new GProfile.ACtrls.ALabel();
+            lblLangDesc = new ACtrls.ALabel();
 			lblLangDesc.Owner = this;
 			lblLangDesc.AutoSize = true;
-			lblLangDesc.HAlign = GProfile.ACtrls.TextHAlignment.Left;
+			lblLangDesc.HAlign = ACtrls.TextHAlignment.Left;
 			lblLangDesc.Font = smlFont;
             lblLangDesc.Text = Variables.Languages[110] + (":");
             
@@ -260,22 +260,22 @@ namespace GProfile
 
             
             // import
-			lblImport = new GProfile.ACtrls.ALabel();
+			lblImport = new ACtrls.ALabel();
 			lblImport.Owner = this;
 			lblImport.AutoSize = true;
 			lblImport.Font = stdFont;
             lblImport.Text = Variables.Languages[134];
             
-            btnImport = new GProfile.ACtrls.AIconButton();
+            btnImport = new ACtrls.AIconButton();
 			btnImport.Owner = this;
 			btnImport.FirstLine = Variables.Languages[136];
 			btnImport.SecondLine = Variables.Languages[137];
 			btnImport.FirstFont = (Font)stdFont.Clone();
 			btnImport.SecondFont = (Font)smlFont.Clone();
 			btnImport.Icon = ACtrls.ASkin.XPNGFromFile("options\\icon_import");
-			btnImport.MouseUp+=new GProfile.ACtrls.AControl.MouseUpHandler(btnImport_MouseUp);
+			btnImport.MouseUp+=new ACtrls.AControl.MouseUpHandler(btnImport_MouseUp);
 			
-			btnExport = new GProfile.ACtrls.AIconButton();
+			btnExport = new ACtrls.AIconButton();
 			btnExport.Owner = this;
 			btnExport.FirstLine = Variables.Languages[135];
 			btnExport.SecondLine = Variables.Languages[137];
@@ -283,18 +283,18 @@ namespace GProfile
 			btnExport.SecondFont = (Font)smlFont.Clone();
 			btnExport.Icon = ACtrls.ASkin.XPNGFromFile("options\\icon_export");
             btnExport.LangIDs = new int[] { 197, 199 };
-			btnExport.MouseUp+=new GProfile.ACtrls.AControl.MouseUpHandler(btnExport_MouseUp);
+			btnExport.MouseUp+=new ACtrls.AControl.MouseUpHandler(btnExport_MouseUp);
 			
 			// about
             btnLogo = new ACtrls.AButton();
             btnLogo.Owner = this;
-            btnLogo.Image = GProfile.ACtrls.ASkin.PNGFromEmbedded("GProfile.Gfx.logo.png");
+            btnLogo.Image = ACtrls.ASkin.PNGFromEmbedded("GProfile.Gfx.logo.png");
             
-            lblUrl = new GProfile.ACtrls.ALabel();
+            lblUrl = new ACtrls.ALabel();
             lblUrl.Owner = this;
             lblUrl.Font = new System.Drawing.Font("Tahoma", 9F, System.Drawing.FontStyle.Regular);
-            lblUrl.VAlign = GProfile.ACtrls.TextVAlignment.Top;
-            lblUrl.HAlign = GProfile.ACtrls.TextHAlignment.Center;
+            lblUrl.VAlign = ACtrls.TextVAlignment.Top;
+            lblUrl.HAlign = ACtrls.TextHAlignment.Center;
 
             lblUrl.Text = "www.profile-tool.example";
             

@@ -170,7 +170,7 @@ namespace GProfile
         // conditions
         private ACtrls.ALabel lblAddNumber;
         private ACtrls.ATxtBox txtAddNumber;
-        private AProfile.EContact addnumberEditID = AProfile.EContact.None;
+        private AProfile.EContact addnumberEditID = null;
         private ACtrls.AButton btnBrowseNumber;
         private ACtrls.ADropDown drpCondition;
         private AConditions condAddEdit;
@@ -222,7 +222,7 @@ namespace GProfile
         private ACtrls.ALabel lblArguments;
         private ACtrls.ATxtBox txtArguments;
         private ACtrls.AButton btnBrowseLaunch;
-        private AProfile.EProgram launchEditID = AProfile.EProgram.None;
+        private AProfile.EProgram launchEditID = null;
 
         private ACtrls.AButton btnOKBig;
         private ACtrls.AButton btnCancelBig;
@@ -233,7 +233,7 @@ namespace GProfile
         private ACtrls.ATxtBox txtKillProc;
         private ACtrls.AButton btnBrowseWindow;
         private ACtrls.AButton btnBrowseProc;
-        private AProfile.EClose closeEditID = AProfile.EClose.None;
+        private AProfile.EClose closeEditID = null;
 
         private ACtrls.ALabel lblCondProgramWindow;
         private ACtrls.ATxtBox txtCondProgramWindow;
