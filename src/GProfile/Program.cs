@@ -7,7 +7,8 @@ namespace GProfile
     static class Program
     {
         /// <summary>
-        /// Loads the settings and the texts, then runs the main window, as the phone's loader did.
+        /// Loads the settings and the texts, then runs the main window over the whole screen, as
+        /// the phone's loader did.
         /// </summary>
         [STAThread]
         static void Main()
@@ -15,7 +16,11 @@ namespace GProfile
             AScale.SetRatio();
             Functions.LoadOptions();
             Functions.LoadLanguage(Variables.Language);
-            Application.Run(new frmMain());
+            frmMain main = new frmMain();
+            main.FormBorderStyle = FormBorderStyle.None;
+            main.StartPosition = FormStartPosition.Manual;
+            main.Bounds = Screen.PrimaryScreen.WorkingArea;
+            Application.Run(main);
         }
     }
 }
