@@ -22,6 +22,7 @@ namespace ACtrls
 
         protected bool IsChecked;
         protected Font fnt = new Font("Tahoma", 10, FontStyle.Regular);
+        static Font small = new Font("Tahoma", 8, FontStyle.Regular);
 
         /// <summary>
         /// The caption is data too (category names are matched by it), so it comes back as set.
@@ -102,7 +103,9 @@ namespace ACtrls
             Rectangle rr = new Rectangle(Left + AScale.Scale(44), Top + MouseMoveTop, Width - AScale.Scale(44), Height);
             StringFormat strf = new StringFormat();
             strf.LineAlignment = StringAlignment.Center;
-            bGraphics.DrawString(Text, fnt, IsEnabled ? ASkin.ForeColor : Brushes.Gray, rr, strf);
+            // A caption that does not fit the row is drawn a size smaller.
+            Font f = bGraphics.MeasureString(Text, fnt, rr.Width).Height > rr.Height ? small : fnt;
+            bGraphics.DrawString(Text, f, IsEnabled ? ASkin.ForeColor : Brushes.Gray, rr, strf);
         }
     }
 }
