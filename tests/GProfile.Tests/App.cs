@@ -1,0 +1,233 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using ACtrls;
+
+namespace GProfile.Tests
+{
+    /// <summary>
+    /// The device stand-in (stubs/Device), started once for the test run; it keeps what it
+    /// prints.
+    /// </summary>
+    public static class Device
+    {
+        static Process process;
+        static BlockingCollection<string> lines = new BlockingCollection<string>();
+
+        public static void Start()
+        {
+            if (process != null)
+                return;
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            // One left by an earlier run would hold the port.
+            Process.Start("pkill", "-f GProfileSvc.exe").WaitForExit();
+            process = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(dir, "GProfileSvc.exe") + "\"") { UseShellExecute = false, RedirectStandardOutput = true });
+            process.OutputDataReceived += (s, e) => { if (e.Data != null) lines.Add(e.Data); };
+            process.BeginOutputReadLine();
+            AppDomain.CurrentDomain.ProcessExit += delegate { process.Kill(); };
+            Assert(Received("listening on 19846"));
+            if (!Directory.Exists("/Windows"))
+                Process.Start("ln", "-s \"" + Path.Combine(dir, "Windows") + "\" /Windows").WaitForExit();
+        }
+
+        static void Assert(bool ok)
+        {
+            if (!ok)
+                throw new Exception("the device stand-in did not start");
+        }
+
+        /// <summary>
+        /// Waits for a line, dropping the lines before it.
+        /// </summary>
+        public static bool Received(string line, int ms = 5000)
+        {
+            string l;
+            while (lines.TryTake(out l, ms))
+                if (l == line)
+                    return true;
+            return false;
+        }
+
+        public static void Forget()
+        {
+            string l;
+            while (lines.TryTake(out l)) { }
+        }
+    }
+
+    /// <summary>
+    /// The program as Program.Main joins it, driven the way a finger does: taps go through the
+    /// form's own mouse handlers, text through its hidden txtInput.
+    /// </summary>
+    public class App : IDisposable
+    {
+        public frmMain Form;
+        static BindingFlags all = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+
+        public App()
+        {
+            Device.Start();
+            Device.Forget();
+            AScale.SetRatio();
+            Functions.LoadOptions();
+            Functions.LoadLanguage(Variables.Language);
+            Form = new frmMain();
+            Form.FormBorderStyle = FormBorderStyle.None;
+            Form.StartPosition = FormStartPosition.Manual;
+            Form.Bounds = Screen.PrimaryScreen.WorkingArea;
+            Form.Show();
+            Until(() => Get<object>("Display") != null && !Get<System.Windows.Forms.Timer>("tmrLoadProfiles").Enabled);
+            Settle();
+        }
+
+        public T Get<T>(string field)
+        {
+            return (T)typeof(frmMain).GetField(field, all).GetValue(Form);
+        }
+
+        public object Call(string method, params object[] args)
+        {
+            return typeof(frmMain).GetMethods(all).First(m => m.Name == method && m.GetParameters().Length == args.Length).Invoke(Form, args);
+        }
+
+        public AForm Pages { get { return Get<AForm>("frmM"); } }
+        public string Page { get { return Pages.CurrentPage.Name + "/" + Pages.CurrentSubpage.Name; } }
+
+        public void Until(Func<bool> done, int ms = 5000)
+        {
+            Stopwatch w = Stopwatch.StartNew();
+            while (!done())
+            {
+                if (w.ElapsedMilliseconds > ms)
+                    throw new TimeoutException("the form did not get there");
+                Pump(10);
+            }
+        }
+
+        public void Pump(int ms)
+        {
+            Stopwatch w = Stopwatch.StartNew();
+            do
+            {
+                Application.DoEvents();
+                Thread.Sleep(2);
+            } while (w.ElapsedMilliseconds < ms);
+        }
+
+        /// <summary>
+        /// Lets a page slide finish.
+        /// </summary>
+        public void Settle()
+        {
+            Pump(30);
+            Until(() => !Get<bool>("FadeOut"));
+            Pump(30);
+        }
+
+        void Mouse(string on, int x, int y)
+        {
+            typeof(Control).GetMethod(on, all).Invoke(Form, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, y, 0) });
+        }
+
+        /// <summary>
+        /// Presses and releases a finger on the control, at its centre or at x from its left.
+        /// </summary>
+        public void Tap(AControl c, int x = -1)
+        {
+            int top = c.Top + (Pages.CurrentSubpage.Movable.Contains(c) ? AForm.MouseMoveTop : 0);
+            Tap(c.Left + (x < 0 ? c.Width / 2 : AScale.Scale(x)), top + c.Height / 2);
+        }
+
+        public void Tap(string control, int x = -1)
+        {
+            Tap(Get<AControl>(control), x);
+        }
+
+        public void Tap(int x, int y)
+        {
+            Mouse("OnMouseDown", x, y);
+            Pump(10);
+            Mouse("OnMouseUp", x, y);
+            Settle();
+        }
+
+        /// <summary>
+        /// Drags the finger from one point to another.
+        /// </summary>
+        public void Drag(int x, int y, int x2, int y2)
+        {
+            Mouse("OnMouseDown", x, y);
+            for (int i = 1; i <= 5; i++)
+            {
+                Pump(10);
+                Mouse("OnMouseMove", x + (x2 - x) * i / 5, y + (y2 - y) * i / 5);
+            }
+            Mouse("OnMouseUp", x2, y2);
+            Settle();
+        }
+
+        /// <summary>
+        /// Taps a text field, then types into it.
+        /// </summary>
+        public void Type(string field, string text)
+        {
+            Tap(field);
+            Get<TextBox>("txtInput").Text = text;
+            Pump(20);
+        }
+
+        /// <summary>
+        /// Opens the main menu and taps the item with this key.
+        /// </summary>
+        public void Menu(string key)
+        {
+            Tap("btnMenu");
+            AMenu menu = Get<AMenu>("mnuMenu");
+            int i = menu.Items.Cast<string>().ToList().FindIndex(s => s.EndsWith("|" + key));
+            Tap(AScale.Scale(AScale.FullWidth() - 80), AScale.Scale(AScale.FullHeight() - 44 - (menu.Items.Count - i) * 30 + 15));
+        }
+
+        /// <summary>
+        /// Answers the next message box or dialog (a form shown modally) with this result,
+        /// after letting the test look at it.
+        /// </summary>
+        public static void Answer(DialogResult result, Action<Form> look = null)
+        {
+            System.Windows.Forms.Timer t = new System.Windows.Forms.Timer { Interval = 100 };
+            t.Tick += delegate
+            {
+                Form f = Application.OpenForms.Cast<Form>().LastOrDefault(x => x.Modal);
+                if (f == null)
+                    return;
+                t.Dispose();
+                if (look != null)
+                    look(f);
+                f.DialogResult = result;
+            };
+            t.Start();
+        }
+
+        /// <summary>
+        /// The profile items of the main list.
+        /// </summary>
+        public AProfileItem[] Profiles
+        {
+            get { return Get<ASubPage>("sMain").Movable.OfType<AProfileItem>().ToArray(); }
+        }
+
+        public void Dispose()
+        {
+            Form.Close();
+            Pump(50);
+            Form.Dispose();
+            AProfileItem.EditMode = false;
+            AForm.MouseMoveTop = 0;
+        }
+    }
+}
