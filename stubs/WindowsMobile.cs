@@ -1,8 +1,8 @@
 // Stand-ins for the Windows Mobile managed libraries (Microsoft.WindowsCE.Forms,
 // Microsoft.WindowsMobile.PocketOutlook, Microsoft.WindowsMobile.Forms): the soft keyboard, the
 // Pocket Outlook store and its contact chooser. The store lives in the registry under
-// HKCU\Software\PocketOutlook: Contacts\<name> holds one value a phone number (value name = kind),
-// Appointments\<n> holds Subject and Categories.
+// HKCU\Software\PocketOutlook: Contacts\<n> holds Name and one value a phone number (value name =
+// kind), Appointments\<n> holds Subject and Categories.
 using System;
 using System.Collections;
 using System.Drawing;
@@ -70,13 +70,14 @@ namespace Microsoft.WindowsMobile.PocketOutlook
             using (RegistryKey k = Registry.CurrentUser.OpenSubKey(@"Software\PocketOutlook\Contacts"))
             {
                 if (k != null)
-                    foreach (string name in k.GetSubKeyNames())
-                        using (RegistryKey c = k.OpenSubKey(name))
+                    foreach (string id in k.GetSubKeyNames())
+                        using (RegistryKey c = k.OpenSubKey(id))
                         {
                             ArrayList n = new ArrayList();
                             foreach (string kind in c.GetValueNames())
-                                n.Add(kind + ": " + c.GetValue(kind));
-                            l.Add(new Contact { Name = name, Numbers = (string[])n.ToArray(typeof(string)) });
+                                if (kind != "Name")
+                                    n.Add(kind + ": " + c.GetValue(kind));
+                            l.Add(new Contact { Name = (string)c.GetValue("Name", id), Numbers = (string[])n.ToArray(typeof(string)) });
                         }
             }
             return (Contact[])l.ToArray(typeof(Contact));

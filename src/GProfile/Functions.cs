@@ -48,9 +48,23 @@ namespace GProfile
         {
             get
             {
-                return Path.GetDirectoryName(System.Reflection.Assembly.GetCallingAssembly().Location);
+                return Path.GetDirectoryName(System.Reflection.Assembly.GetCallingAssembly().Location).Replace('/', '\\');
             }
         }
+        /// <summary>
+        /// Lists a folder by the phone's path rules: "\" is the root and the names come back
+        /// joined with backslashes, whatever the file system joins them with.
+        /// </summary>
+        public static string[] GetFiles(string dir, string pattern = "*")
+        {
+            return Array.ConvertAll(Directory.GetFiles(dir == "\\" ? "/" : dir, pattern), f => f.Replace('/', '\\'));
+        }
+
+        public static string[] GetDirectories(string dir)
+        {
+            return Array.ConvertAll(Directory.GetDirectories(dir == "\\" ? "/" : dir), f => f.Replace('/', '\\'));
+        }
+
         #region EnDecrypt
 
         static string encrypt3des(string input, string key_seed)

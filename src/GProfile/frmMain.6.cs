@@ -545,7 +545,7 @@ namespace GProfile
                 // The "*.w*" pattern only narrows the search. The extension check then keeps just
                 // .wav and .wma files. The check is case-insensitive, but the Replace calls are
                 // not, so a name such as "X.WAV" keeps its extension in the label.
-                string[] fFiles = System.IO.Directory.GetFiles("\\Windows", "*.w*");
+                string[] fFiles = Functions.GetFiles("\\Windows", "*.w*");
                 foreach (string sFile in fFiles)
                 {
                     if (sFile.ToLower().EndsWith(".wav") || sFile.ToLower().EndsWith(".wma"))
@@ -560,7 +560,7 @@ namespace GProfile
                 // the Rings folder removed from their labels.
                 if (System.IO.Directory.Exists("\\Windows\\Rings"))
                 {
-                    fFiles = System.IO.Directory.GetFiles("\\Windows\\Rings", "*.w*");
+                    fFiles = Functions.GetFiles("\\Windows\\Rings", "*.w*");
                     foreach (string sFile in fFiles)
                     {
                         if (sFile.ToLower().EndsWith(".wav") || sFile.ToLower().EndsWith(".wma"))

@@ -136,7 +136,7 @@ namespace GProfile
                 // Every .png file in the icons folder under the startup path becomes a selectable
                 // icon. If the folder is missing, Directory.GetFiles throws and nothing here
                 // catches it.
-                foreach (string bb in Directory.GetFiles(Functions.StartupPath + "\\icons", "*.png")) {
+                foreach (string bb in Functions.GetFiles(Functions.StartupPath + "\\icons", "*.png")) {
                     xx.Add(bb);
                 }
                 // Sorting by full path gives the icons a stable, alphabetical order. A sort
@@ -149,11 +149,10 @@ namespace GProfile
                 foreach (string bb in xx) {
                     try {
                         // The icon's Name is the file name, lower-cased, up to its first dot. For
-                        // "\icons\Home.png" the name is "home". IndexOf finds the first dot in the
-                        // whole path, so a dot in a folder name makes the length negative;
-                        // Substring then throws and that icon is skipped.
+                        // "\icons\Home.png" the name is "home"; a dot in a folder name is not
+                        // counted.
                         AIcon a = new AIcon(bb.Remove(0, bb.LastIndexOf("\\") + 1));
-                        a.Name = bb.ToLower().Substring(bb.LastIndexOf("\\") + 1, bb.IndexOf(".") - bb.LastIndexOf("\\") - 1);
+                        a.Name = bb.ToLower().Substring(bb.LastIndexOf("\\") + 1, bb.IndexOf(".", bb.LastIndexOf("\\")) - bb.LastIndexOf("\\") - 1);
                         a.Icon = ASkin.PNGFromFile(bb);
 
                         // Icons flow left to right. Each is placed after the previous one, and

@@ -170,7 +170,7 @@ namespace GProfile
 			
 			// read in languages
 			// paths
-            string[] Files = System.IO.Directory.GetFiles(Functions.StartupPath + "\\lang\\");
+            string[] Files = Functions.GetFiles(Functions.StartupPath + "\\lang\\");
             
             // vars
 			string Name = "";

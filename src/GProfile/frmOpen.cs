@@ -621,7 +621,7 @@ namespace GProfile
 
       try
       {
-        string[] Dirs = System.IO.Directory.GetDirectories(CurDir);
+        string[] Dirs = Functions.GetDirectories(CurDir);
         Dirs = SortArray(Dirs);
         foreach (string ss in Dirs)
         {
@@ -642,7 +642,7 @@ namespace GProfile
 
         if (!DirOnly)
         {
-          string[] Files = System.IO.Directory.GetFiles(CurDir);
+          string[] Files = Functions.GetFiles(CurDir);
           Files = SortArray(Files);
           foreach (string ss in Files)
           {
@@ -879,7 +879,7 @@ namespace GProfile
         return;
 
       {
-        string[] Files = System.IO.Directory.GetFiles(Dir);
+        string[] Files = Functions.GetFiles(Dir);
         Files = SortArray(Files);
         foreach (string ss in Files)
         {
@@ -904,7 +904,7 @@ namespace GProfile
       }
 
       {
-        string[] Dirs = System.IO.Directory.GetDirectories(Dir);
+        string[] Dirs = Functions.GetDirectories(Dir);
         Dirs = SortArray(Dirs);
         foreach (string ss in Dirs)
         {

@@ -134,9 +134,11 @@ namespace GProfileSvc
             Put(@"ControlPanel\Owner", "Owner", Encoding.Unicode.GetBytes("Phone Owner\0"), RegistryValueKind.Binary);
             Put(@"ControlPanel\Backlight", "LightDetectOn", 0);
 
-            Put(@"Software\PocketOutlook\Contacts\Ann Archer", "Mobile", "+49 170 1234567");
-            Put(@"Software\PocketOutlook\Contacts\Ann Archer", "Work", "+49 30 7654321");
-            Put(@"Software\PocketOutlook\Contacts\Bob Baker", "Home", "+44 20 5550100");
+            Put(@"Software\PocketOutlook\Contacts\000", "Name", "Ann Archer");
+            Put(@"Software\PocketOutlook\Contacts\000", "Mobile", "+49 170 1234567");
+            Put(@"Software\PocketOutlook\Contacts\000", "Work", "+49 30 7654321");
+            Put(@"Software\PocketOutlook\Contacts\001", "Name", "Bob Baker");
+            Put(@"Software\PocketOutlook\Contacts\001", "Home", "+44 20 5550100");
             Put(@"Software\PocketOutlook\Appointments\000", "Subject", "Team meeting");
             Put(@"Software\PocketOutlook\Appointments\000", "Categories", "Work, Meetings");
             Put(@"Software\PocketOutlook\Appointments\001", "Subject", "Dentist");

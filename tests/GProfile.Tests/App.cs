@@ -183,6 +183,41 @@ namespace GProfile.Tests
         }
 
         /// <summary>
+        /// Opens a drop-down list and taps its item at this index.
+        /// </summary>
+        public void Choose(string dropDown, int index)
+        {
+            Tap(dropDown);
+            Assert("sDropDown");
+            Tap((AControl)Pages.CurrentSubpage.Movable[index]);
+        }
+
+        /// <summary>
+        /// Goes right through the subpages until this one shows.
+        /// </summary>
+        public void Next(string subpage)
+        {
+            for (int i = 0; i < 12 && Pages.CurrentSubpage.Name != subpage; i++)
+                Tap(Pages.CurrentSubpage.Sticky.Contains(Get<AControl>("btnRight")) ? "btnRight" : "btnRightBig");
+            Assert(subpage);
+        }
+
+        void Assert(string subpage)
+        {
+            if (Pages.CurrentSubpage.Name != subpage)
+                throw new Exception("on " + Page + ", not on " + subpage);
+        }
+
+        /// <summary>
+        /// Selects the profile and opens it from the menu.
+        /// </summary>
+        public void Edit(string name)
+        {
+            Tap(Profiles.First(p => p.Profile.Name == name), 150);
+            Menu("edit");
+        }
+
+        /// <summary>
         /// Opens the main menu and taps the item with this key.
         /// </summary>
         public void Menu(string key)
@@ -193,24 +228,32 @@ namespace GProfile.Tests
             Tap(AScale.Scale(AScale.FullWidth() - 80), AScale.Scale(AScale.FullHeight() - 44 - (menu.Items.Count - i) * 30 + 15));
         }
 
+        static System.Collections.Generic.Queue<Tuple<DialogResult, Action<Form>>> answers = new System.Collections.Generic.Queue<Tuple<DialogResult, Action<Form>>>();
+        static System.Windows.Forms.Timer answering;
+        static Form answered;
+
         /// <summary>
         /// Answers the next message box or dialog (a form shown modally) with this result,
-        /// after letting the test look at it.
+        /// after letting the test look at it; answers are given in the order they are queued.
         /// </summary>
         public static void Answer(DialogResult result, Action<Form> look = null)
         {
-            System.Windows.Forms.Timer t = new System.Windows.Forms.Timer { Interval = 100 };
-            t.Tick += delegate
+            answers.Enqueue(Tuple.Create(result, look));
+            if (answering != null)
+                return;
+            answering = new System.Windows.Forms.Timer { Interval = 100 };
+            answering.Tick += delegate
             {
-                Form f = Application.OpenForms.Cast<Form>().LastOrDefault(x => x.Modal);
-                if (f == null)
+                Form f = Application.OpenForms.Cast<Form>().LastOrDefault(x => x.Modal && x.Visible);
+                if (f == null || f == answered || answers.Count == 0)
                     return;
-                t.Dispose();
-                if (look != null)
-                    look(f);
-                f.DialogResult = result;
+                answered = f;
+                Tuple<DialogResult, Action<Form>> a = answers.Dequeue();
+                if (a.Item2 != null)
+                    a.Item2(f);
+                f.DialogResult = a.Item1;
             };
-            t.Start();
+            answering.Start();
         }
 
         /// <summary>
@@ -223,6 +266,10 @@ namespace GProfile.Tests
 
         public void Dispose()
         {
+            answers.Clear();
+            foreach (System.Reflection.FieldInfo f in typeof(frmMain).GetFields(all).Where(f => f.FieldType == typeof(System.Windows.Forms.Timer)))
+                ((System.Windows.Forms.Timer)f.GetValue(Form)).Enabled = false;
+            Get<GProfileSvc.ANetworkServer>("Server").Close();
             Form.Close();
             Pump(50);
             Form.Dispose();
