@@ -140,6 +140,7 @@ namespace GProfile.Tests
         /// </summary>
         public void Tap(AControl c, int x = -1)
         {
+            ScrollTo(c);
             int top = c.Top + (Pages.CurrentSubpage.Movable.Contains(c) ? AForm.MouseMoveTop : 0);
             Tap(c.Left + (x < 0 ? c.Width / 2 : AScale.Scale(x)), top + c.Height / 2);
         }
@@ -155,6 +156,24 @@ namespace GProfile.Tests
             Pump(10);
             Mouse("OnMouseUp", x, y);
             Settle();
+        }
+
+        /// <summary>
+        /// Drags a list until the control shows whole in it.
+        /// </summary>
+        void ScrollTo(AControl c)
+        {
+            Rectangle area = Pages.CurrentSubpage.MovableRect;
+            for (int i = 0; i < 5 && Pages.CurrentSubpage.Movable.Contains(c); i++)
+            {
+                int top = c.Top + AForm.MouseMoveTop;
+                int by = top < area.Top ? area.Top - top : top + c.Height > area.Bottom ? area.Bottom - top - c.Height : 0;
+                if (by == 0)
+                    return;
+                int from = by < 0 ? area.Bottom - 5 : area.Top + 5;
+                Drag(area.Right - 5, from, area.Right - 5, from + by);
+                Pump(500);
+            }
         }
 
         /// <summary>
