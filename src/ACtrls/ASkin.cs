@@ -286,7 +286,8 @@ namespace ACtrls
 		{
 			try
 			{
-				System.IO.MemoryStream mstream = (System.IO.MemoryStream)Assembly.GetExecutingAssembly().GetManifestResourceStream(Resource);
+				System.IO.MemoryStream mstream = new System.IO.MemoryStream();
+				Assembly.GetExecutingAssembly().GetManifestResourceStream(Resource).CopyTo(mstream);
 				
 				// ToArray copies exactly Length bytes, unlike GetBuffer in the I* loaders.
 				byte[] buf = mstream.ToArray();

@@ -57,12 +57,17 @@ namespace GProfile
         /// </summary>
         public static string[] GetFiles(string dir, string pattern = "*")
         {
-            return Array.ConvertAll(Directory.GetFiles(dir == "\\" ? "/" : dir, pattern), f => f.Replace('/', '\\'));
+            return Array.ConvertAll(Directory.GetFiles(dir == "\\" ? "/" : dir, pattern), PhonePath);
         }
 
         public static string[] GetDirectories(string dir)
         {
-            return Array.ConvertAll(Directory.GetDirectories(dir == "\\" ? "/" : dir), f => f.Replace('/', '\\'));
+            return Array.ConvertAll(Directory.GetDirectories(dir == "\\" ? "/" : dir), PhonePath);
+        }
+
+        static string PhonePath(string path)
+        {
+            return path.Replace("\\/", "/").Replace('/', '\\');
         }
 
         #region EnDecrypt
