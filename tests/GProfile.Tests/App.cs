@@ -74,6 +74,8 @@ namespace GProfile.Tests
         {
             Device.Start();
             Device.Forget();
+            // A new start: the settings as the program has them before it loads any.
+            typeof(Variables).TypeInitializer.Invoke(null, null);
             AScale.SetRatio();
             Functions.LoadOptions();
             Functions.LoadLanguage(Variables.Language);

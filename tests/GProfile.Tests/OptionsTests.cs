@@ -23,8 +23,6 @@ namespace GProfile.Tests
         public void Dispose()
         {
             key.Dispose();
-            Variables.PIN = "";
-            Variables.Debug = Variables.QSBT = Variables.QSData = Variables.QSPhone = Variables.QSWifi = false;
         }
 
         [Fact]
@@ -74,7 +72,6 @@ namespace GProfile.Tests
                 Assert.True(Device.Received("options"));
                 Assert.Equal("True", AppKey.Open().GetValue("Debug"));
             }
-            Variables.PIN = "";
             using (App app = new App())
             {
                 Assert.Equal("4321", Variables.PIN);
