@@ -67,7 +67,8 @@ namespace GProfile.Tests
     /// </summary>
     public class App : IDisposable
     {
-        public frmMain Form;
+        public Form Form;
+        bool started;
         static BindingFlags all = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
 
         public App()
@@ -80,6 +81,7 @@ namespace GProfile.Tests
             Functions.LoadOptions();
             Functions.LoadLanguage(Variables.Language);
             Form = new frmMain();
+            started = true;
             Form.FormBorderStyle = FormBorderStyle.None;
             Form.StartPosition = FormStartPosition.Manual;
             Form.Bounds = Screen.PrimaryScreen.WorkingArea;
@@ -88,14 +90,18 @@ namespace GProfile.Tests
             Settle();
         }
 
-        public T Get<T>(string field)
+        /// <summary>
+        /// Drives another of the program's windows, such as the file browser.
+        /// </summary>
+        public App(Form form)
         {
-            return (T)typeof(frmMain).GetField(field, all).GetValue(Form);
+            Form = form;
+            Until(() => Pages.CurrentSubpage.Movable.Count > 0);
         }
 
-        public object Call(string method, params object[] args)
+        public T Get<T>(string field)
         {
-            return typeof(frmMain).GetMethods(all).First(m => m.Name == method && m.GetParameters().Length == args.Length).Invoke(Form, args);
+            return (T)Form.GetType().GetField(field, all).GetValue(Form);
         }
 
         public AForm Pages { get { return Get<AForm>("frmM"); } }
@@ -128,7 +134,8 @@ namespace GProfile.Tests
         public void Settle()
         {
             Pump(30);
-            Until(() => !Get<bool>("FadeOut"));
+            if (started)
+                Until(() => !Get<bool>("FadeOut"));
             Pump(30);
         }
 
@@ -249,7 +256,7 @@ namespace GProfile.Tests
             Tap(AScale.Scale(AScale.FullWidth() - 80), AScale.Scale(AScale.FullHeight() - 44 - (menu.Items.Count - i) * 30 + 15));
         }
 
-        static System.Collections.Generic.Queue<Tuple<DialogResult, Action<Form>>> answers = new System.Collections.Generic.Queue<Tuple<DialogResult, Action<Form>>>();
+        static System.Collections.Generic.Queue<Tuple<DialogResult?, Action<Form>>> answers = new System.Collections.Generic.Queue<Tuple<DialogResult?, Action<Form>>>();
         static System.Windows.Forms.Timer answering;
         static Form answered;
 
@@ -257,22 +264,35 @@ namespace GProfile.Tests
         /// Answers the next message box or dialog (a form shown modally) with this result,
         /// after letting the test look at it; answers are given in the order they are queued.
         /// </summary>
-        public static void Answer(DialogResult result, Action<Form> look = null)
+        public static void Answer(DialogResult? result, Action<Form> look = null)
         {
             answers.Enqueue(Tuple.Create(result, look));
-            if (answering != null)
+            StartAnswering();
+        }
+
+        /// <summary>
+        /// A timer busy with one answer does not tick again, so each answer gets a new one: a
+        /// dialog opened from within an answer is answered too.
+        /// </summary>
+        static void StartAnswering()
+        {
+            if (answering != null || answers.Count == 0)
                 return;
             answering = new System.Windows.Forms.Timer { Interval = 100 };
-            answering.Tick += delegate
+            answering.Tick += delegate (object sender, EventArgs e)
             {
                 Form f = Application.OpenForms.Cast<Form>().LastOrDefault(x => x.Modal && x.Visible);
-                if (f == null || f == answered || answers.Count == 0)
+                if (f == null || f == answered)
                     return;
                 answered = f;
-                Tuple<DialogResult, Action<Form>> a = answers.Dequeue();
+                Tuple<DialogResult?, Action<Form>> a = answers.Dequeue();
+                ((System.Windows.Forms.Timer)sender).Dispose();
+                answering = null;
+                StartAnswering();
                 if (a.Item2 != null)
                     a.Item2(f);
-                f.DialogResult = a.Item1;
+                if (a.Item1 != null)
+                    f.DialogResult = a.Item1.Value;
             };
             answering.Start();
         }
@@ -287,7 +307,12 @@ namespace GProfile.Tests
 
         public void Dispose()
         {
+            if (!started)
+                return;
             answers.Clear();
+            if (answering != null)
+                answering.Dispose();
+            answering = null;
             foreach (System.Reflection.FieldInfo f in typeof(frmMain).GetFields(all).Where(f => f.FieldType == typeof(System.Windows.Forms.Timer)))
                 ((System.Windows.Forms.Timer)f.GetValue(Form)).Enabled = false;
             Get<GProfileSvc.ANetworkServer>("Server").Close();
