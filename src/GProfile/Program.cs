@@ -4,7 +4,7 @@ using ACtrls;
 
 namespace GProfile
 {
-    static class Program
+    public static class Program
     {
         /// <summary>
         /// Loads the settings and the texts, then runs the main window over the whole screen, as
@@ -17,10 +17,18 @@ namespace GProfile
             Functions.LoadOptions();
             Functions.LoadLanguage(Variables.Language);
             frmMain main = new frmMain();
-            main.FormBorderStyle = FormBorderStyle.None;
-            main.StartPosition = FormStartPosition.Manual;
-            main.Bounds = Screen.PrimaryScreen.WorkingArea;
+            FullScreen(main);
             Application.Run(main);
+        }
+
+        /// <summary>
+        /// The phone shows every window over the whole screen, without a frame.
+        /// </summary>
+        public static void FullScreen(Form form)
+        {
+            form.FormBorderStyle = FormBorderStyle.None;
+            form.StartPosition = FormStartPosition.Manual;
+            form.Bounds = Screen.PrimaryScreen.WorkingArea;
         }
     }
 }

@@ -373,6 +373,7 @@ namespace GProfile
 
       SetOptions(fileTypes, multiple, preview, dironly, def);
       InitializeComponent();
+      Program.FullScreen(this);
 
       this.Text = Title;
 

@@ -82,9 +82,7 @@ namespace GProfile.Tests
             Functions.LoadLanguage(Variables.Language);
             Form = new frmMain();
             started = true;
-            Form.FormBorderStyle = FormBorderStyle.None;
-            Form.StartPosition = FormStartPosition.Manual;
-            Form.Bounds = Screen.PrimaryScreen.WorkingArea;
+            Program.FullScreen(Form);
             Form.Show();
             Until(() => Get<object>("Display") != null && !Get<System.Windows.Forms.Timer>("tmrLoadProfiles").Enabled);
             Settle();

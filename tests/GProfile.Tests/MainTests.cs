@@ -131,10 +131,15 @@ namespace GProfile.Tests
         }
 
         [Fact]
-        public void ExitClosesTheWindow()
+        public void MenuClosesOnATapBesideItsItemsAndExitClosesTheWindow()
         {
             using (App app = new App())
             {
+                app.Tap("btnMenu");
+                Assert.True(app.Get<AMenu>("mnuMenu").Visible);
+                app.Tap(AScale.Scale(20), AScale.Scale(20));
+                Assert.False(app.Get<AMenu>("mnuMenu").Visible);
+                Assert.Equal("pMain/sMain", app.Page);
                 app.Menu("exit");
                 Assert.True(app.Form.IsDisposed || !app.Form.Visible);
             }
