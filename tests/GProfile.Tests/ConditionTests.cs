@@ -92,6 +92,9 @@ namespace GProfile.Tests
             Assert.True(start.IsBig);
             app.Tap(AScale.Scale(70), AScale.Scale(144));
             Assert.Equal(23, start._Hour);
+            app.Tap(AScale.Scale(70), AScale.Scale(48));
+            Assert.Equal(0, start._Hour);
+            app.Tap(AScale.Scale(70), AScale.Scale(144));
             app.Tap(AScale.Scale(170), AScale.Scale(48));
             Assert.Equal(1, start.Minute);
             app.Tap(AScale.Scale(120), AScale.Scale(192));
