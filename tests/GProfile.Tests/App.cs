@@ -33,7 +33,7 @@ namespace GProfile.Tests
             AppDomain.CurrentDomain.ProcessExit += delegate { process.Kill(); };
             Assert(Received("listening on 19846"));
             if (!Directory.Exists("/Windows"))
-                Process.Start("ln", "-s \"" + Path.Combine(dir, "Windows") + "\" /Windows").WaitForExit();
+                Process.Start("ln", "-sfn \"" + Path.Combine(dir, "Windows") + "\" /Windows").WaitForExit();
         }
 
         static void Assert(bool ok)
