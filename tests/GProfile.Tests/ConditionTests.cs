@@ -109,8 +109,15 @@ namespace GProfile.Tests
             Assert.False(start.IsBig);
             app.Tap("chkMo");
             app.Tap("btnOKBig");
+            app.Tap(Items.Single(), 150);
+            app.Tap("btnEdit");
+            Assert.Equal("pCondTime/sCondTime", app.Page);
+            Assert.Equal(1, app.Get<AClock>("clkStart")._Hour);
+            app.Tap("chkTu");
+            app.Tap("btnOKBig");
+            Assert.True(((AConditions.CTime)Items.Single().Condition).Tu);
             RegistryKey k = SavedCondition();
-            Assert.Equal(new object[] { 0, 1, 0, 23, "True", "False" }, new[] { k.GetValue("Type"), k.GetValue("StartHour"), k.GetValue("StartMinute"), k.GetValue("EndHour"), k.GetValue("Mo"), k.GetValue("Tu") });
+            Assert.Equal(new object[] { 0, 1, 0, 23, "True", "False" }, new[] { k.GetValue("Type"), k.GetValue("StartHour"), k.GetValue("StartMinute"), k.GetValue("EndHour"), k.GetValue("Mo"), k.GetValue("We") });
         }
 
         [Fact]

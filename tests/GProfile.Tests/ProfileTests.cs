@@ -161,9 +161,16 @@ namespace GProfile.Tests
                 app.Type("txtKillProc", "tmail.exe");
                 app.Tap("btnOKBig");
                 Assert.Equal(new[] { Variables.Languages[36], Variables.Languages[37] }, app.Pages.CurrentSubpage.Movable.OfType<ACloseItem>().Select(c => c.SecondLine));
+                app.Tap(app.Pages.CurrentSubpage.Movable.OfType<ACloseItem>().Last());
+                app.Tap("btnEdit");
+                Assert.Equal("tmail.exe", app.Get<ATxtBox>("txtKillProc").Text);
+                app.Type("txtKillProc", "poutlook.exe");
+                app.Tap("btnOKBig");
+                app.Tap(app.Pages.CurrentSubpage.Movable.OfType<ACloseItem>().First());
+                app.Tap("btnRemove");
+                Assert.Equal("poutlook.exe", app.Pages.CurrentSubpage.Movable.OfType<ACloseItem>().Single().FirstLine);
                 app.Tap("btnOK");
-                RegistryKey k = AppKey.Open(@"999\Close");
-                Assert.Equal(new object[] { "True", "False" }, new[] { k.GetValue(app.Form.Text), k.GetValue("tmail.exe") });
+                Assert.Equal("False", AppKey.Open(@"999\Close").GetValue("poutlook.exe"));
             }
         }
 
@@ -233,10 +240,15 @@ namespace GProfile.Tests
                 app.Tap("btnBrowseNumber");
                 Assert.Equal("+49 30 7654321", app.Get<ATxtBox>("txtAddNumber").Text);
                 app.Tap("btnOKBig");
+                app.Tap(app.Pages.CurrentSubpage.Movable.OfType<AContactItem>().First());
+                app.Tap("btnEdit");
+                app.Type("txtAddNumber", "555 124");
+                app.Tap("btnOKBig");
+                Assert.Equal(new[] { "555 124", "+49 30 7654321" }, app.Pages.CurrentSubpage.Movable.OfType<AContactItem>().Select(c => c.Number));
                 app.Tap("btnOK");
                 RegistryKey k = AppKey.Open(@"999\CallFilterList");
                 Assert.Equal(2, AppKey.Open("999").GetValue("CallFilter"));
-                Assert.Equal(new object[] { "555 123", "+49 30 7654321" }, new[] { k.GetValue(Variables.Languages[153]), k.GetValue("Ann Archer") });
+                Assert.Equal(new object[] { "555 124", "+49 30 7654321" }, new[] { k.GetValue(Variables.Languages[153]), k.GetValue("Ann Archer") });
             }
         }
     }
