@@ -82,12 +82,17 @@ namespace GapiDrawNet
                 g.FillRectangle(b, r);
         }
 
+        /// <summary>
+        /// Draws and disposes attr; copy replaces the pixels unless attr keys or blends them.
+        /// </summary>
         void Draw(Rectangle dest, Image src, Rectangle srcRect, ImageAttributes attr, bool copy)
         {
             if (src == null || dest.Width <= 0 || dest.Height <= 0 || srcRect.Width <= 0 || srcRect.Height <= 0)
                 return;
             using (Graphics g = Open(copy && attr == null))
                 g.DrawImage(src, dest, srcRect.X, srcRect.Y, srcRect.Width, srcRect.Height, GraphicsUnit.Pixel, attr);
+            if (attr != null)
+                attr.Dispose();
         }
 
         static ImageAttributes Key(Color key)
