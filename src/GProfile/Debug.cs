@@ -18,7 +18,7 @@ namespace GProfile
             try
             {
                 lock (sync)
-                    File.AppendAllText(Path.Combine(Path.GetDirectoryName(typeof(Debug).Assembly.Location), "debug.txt"),
+                    File.AppendAllText(Functions.StartupPath + "\\debug.txt",
                         DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " [" + source + "] " + text + Environment.NewLine);
             }
             catch
