@@ -89,8 +89,9 @@ namespace GapiDrawNet
         {
             if (src == null || dest.Width <= 0 || dest.Height <= 0 || srcRect.Width <= 0 || srcRect.Height <= 0)
                 return;
+            // By corner points: libgdiplus leaves the height unscaled when a rectangle keeps the width.
             using (Graphics g = Open(copy && attr == null))
-                g.DrawImage(src, dest, srcRect.X, srcRect.Y, srcRect.Width, srcRect.Height, GraphicsUnit.Pixel, attr);
+                g.DrawImage(src, new[] { dest.Location, new Point(dest.Right, dest.Top), new Point(dest.Left, dest.Bottom) }, srcRect, GraphicsUnit.Pixel, attr);
             if (attr != null)
                 attr.Dispose();
         }

@@ -165,7 +165,7 @@ namespace Microsoft.WindowsMobile.Forms
 
         public DialogResult ShowDialog()
         {
-            Form f = new Form { Text = ChoosePropertyOnly ? "Choose a number" : "Choose a contact", Name = "ChooseContactDialog" };
+            Form f = new Form { Text = ChoosePropertyOnly ? "Choose a number" : "Choose a contact", Name = "ChooseContactDialog", StartPosition = FormStartPosition.Manual };
             ListBox list = new ListBox { Dock = DockStyle.Fill, Name = "list" };
             Button ok = new Button { Text = "OK", Dock = DockStyle.Bottom, DialogResult = DialogResult.OK, Name = "ok" };
             Button cancel = new Button { Text = "Cancel", Dock = DockStyle.Bottom, DialogResult = DialogResult.Cancel, Name = "cancel" };

@@ -278,7 +278,8 @@ namespace ACtrls
             PressedDown = false;
             Rectangle rec = new Rectangle(e.X - AScale.Scale(3), e.Y - AScale.Scale(3), AScale.Scale(12), AScale.Scale(12));
 
-            if (rec.IntersectsWith(TextRect))
+            // The tap is in control coordinates, so the text area between the arrows is too.
+            if (rec.IntersectsWith(new Rectangle(DownRect.Right, DownRect.Top + AScale.Scale(7), UpRect.Left - DownRect.Right, DownRect.Height - AScale.Scale(14))))
             {
                 this.Focused = true;
             }

@@ -7,7 +7,7 @@ namespace ACtrls
 {
     /// <summary>
     /// Horizontal slider from Min to Max. A press or a move sets the value under the finger,
-    /// snapped to Min + k*Step; the value is drawn to the right of the track.
+    /// snapped to Min + k*Step; the value is drawn to the right of the track, inside the control.
     /// </summary>
     public class ASlider : AControl
     {
@@ -44,6 +44,7 @@ namespace ACtrls
         }
 
         int KnobWidth { get { return AScale.Scale(20); } }
+        int TrackWidth { get { return Width - AScale.Scale(34); } }
 
         /// <summary>
         /// Takes an x relative to the control: the knob's centre follows the finger along the
@@ -51,7 +52,7 @@ namespace ACtrls
         /// </summary>
         void SetFromX(int x)
         {
-            int track = Width - KnobWidth;
+            int track = TrackWidth - KnobWidth;
             if (track <= 0 || Max <= Min)
                 return;
             double v = (double)(x - KnobWidth / 2) * (Max - Min) / track;
@@ -77,9 +78,9 @@ namespace ACtrls
             if (!Visible)
                 return;
             int y = Top + MouseMoveTop;
-            GDRect track = new GDRect(Left, y + Height / 2 - AScale.Scale(3), Left + Width, y + Height / 2 + AScale.Scale(3));
+            GDRect track = new GDRect(Left, y + Height / 2 - AScale.Scale(3), Left + TrackWidth, y + Height / 2 + AScale.Scale(3));
             Surface.AlphaBlt(ref track, ImgTrack);
-            int x = Left + (Max > Min ? (value - Min) * (Width - KnobWidth) / (Max - Min) : 0);
+            int x = Left + (Max > Min ? (value - Min) * (TrackWidth - KnobWidth) / (Max - Min) : 0);
             GDRect knob = new GDRect(x, y, x + KnobWidth, y + Height);
             Surface.AlphaBlt(ref knob, Disabled && ImgKnob_d != null ? ImgKnob_d : Pressed && ImgKnob_p != null ? ImgKnob_p : ImgKnob);
         }
@@ -89,7 +90,7 @@ namespace ACtrls
             if (!Visible)
                 return;
             string s = ShowPercent && Max > Min ? (int)Math.Round((value - Min) * 100.0 / (Max - Min)) + "%" : value.ToString();
-            Rectangle rr = new Rectangle(Left + Width + AScale.Scale(4), Top + MouseMoveTop, AScale.Scale(AScale.FullWidth()) - Left - Width - AScale.Scale(4), Height);
+            Rectangle rr = new Rectangle(Left + TrackWidth + AScale.Scale(4), Top + MouseMoveTop, Width - TrackWidth - AScale.Scale(4), Height);
             StringFormat strf = new StringFormat();
             strf.LineAlignment = StringAlignment.Center;
             bGraphics.DrawString(s, fnt, Disabled ? Brushes.Gray : ASkin.ForeColor, rr, strf);

@@ -501,7 +501,10 @@ namespace GProfile	{
 						RegistryKey k3 = k2.CreateSubKey("CallFilterList");
 						if (k3 != null) {
 							foreach (EContact c in this.CallFilterListNr) {
-								k3.SetValue(c.Name, c.Number);
+								// The name is the value name: a repeated name gets a number, so no entry overwrites another.
+								string n = c.Name;
+								for (int i = 2; k3.GetValue(n) != null; i++) n = c.Name + " " + i;
+								k3.SetValue(n, c.Number);
 							}
 							k3.Flush();
 							k3.Close();

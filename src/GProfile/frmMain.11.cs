@@ -352,10 +352,10 @@ namespace GProfile
 				}
 				if (washere)
 				{
-					AConditions.CAppt t=new AConditions.CAppt();
+					AConditions.CAppt t=(AConditions.CAppt) condAddEdit;
 					if (condID<0) t.MustBeMet=(drpCondition.SelectedIndex==0);
 					else t.MustBeMet=condMBM;
-					// Unloaded subpages are skipped, so those fields keep the CAppt defaults.
+					// Unloaded subpages are skipped, so those fields keep the condition's values.
 					if (sCondApptStatus.Loaded)
 					{
 						t.StatusFree=chkStatFree.Checked;
@@ -385,6 +385,7 @@ namespace GProfile
 					}
 					if (sCondApptCat.Loaded)
 					{
+						t.Categories.Clear();
 						foreach (AControl cx in sCondApptCat.Movable)
 						{
 							if (cx is AChkBox)

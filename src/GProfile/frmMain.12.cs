@@ -299,6 +299,10 @@ namespace GProfile
             if (FadeOut)
                 return;
 
+            // The LostFocus handler cannot refocus the hidden input box while a dialog is up, and
+            // no window manager hands the focus back when it closes; the next tap does.
+            txtInput.Focus();
+
             MouseDownCtrl = null;
 
             foreach (AControl act in frmM.CurrentSubpage.Movable)
@@ -413,7 +417,8 @@ namespace GProfile
             if (FadeOut || (mnuMenu != null && mnuMenu.Visible))
                 return;
 
-            if (MouseDownCtrl is ASlider)
+            // A mouse also moves with no button held; a slider follows only a pressed one.
+            if (MouseDownCtrl is ASlider && e.Button != MouseButtons.None)
             {
                 ((ASlider)MouseDownCtrl).MouseMove(e);
                 this.Invalidate(new Rectangle(0, MouseDownCtrl.Top + AForm.MouseMoveTop, AScale.Scale(AScale.FullWidth()), MouseDownCtrl.Height));

@@ -69,10 +69,10 @@ namespace GProfile
 
 		private void txtAddNumber_TextChanged(object sender)
 		{
-			// Any edit to the number while editing an entry replaces its stored name with a fixed
+			// A changed number while editing an entry replaces its stored name with a fixed
 			// language string, so a contact name from the browse button no longer matches the
-			// typed number.
-			if (this.addnumberEditID != null)
+			// typed number. Focus echoes the same text back and renames nothing.
+			if (this.addnumberEditID != null && this.txtAddNumber.Text != this.addnumberEditID.Number)
 			{
 				this.addnumberEditID.Name = (Variables.Languages[153] as string);
 			}

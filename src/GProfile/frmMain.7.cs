@@ -527,7 +527,7 @@ namespace GProfile
 			{
 				btnBTVisible.Visible = chkBT.Checked && tglBT.Checked && BTVisible;
 				sConnectivity.Positioned = false;
-				PosAddEdit(3);
+				PosAddEdit(pAddEdit.SubpageID("sConnectivity"));
 			}
 			if(btnBTInvisible.Visible != (chkBT.Checked && tglBT.Checked && !BTVisible))
 			{

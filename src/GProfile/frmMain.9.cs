@@ -27,6 +27,7 @@ namespace GProfile
             sSettings.Movable.Clear();
             sAbout.Movable.Clear();
             sAbout.Sticky.Clear();
+            sImport.Sticky.Clear();
 
             // The navigation buttons and the page indicator are created only once. After that they
             // are shared by the settings, import and about subpages, so every later call reuses
@@ -171,6 +172,8 @@ namespace GProfile
 			// read in languages
 			// paths
             string[] Files = Functions.GetFiles(Functions.StartupPath + "\\lang\\");
+            Languages.Clear();
+            Translators.Clear();
             
             // vars
 			string Name = "";

@@ -387,7 +387,8 @@ namespace GProfile
                     return;
                 }
 
-                // prepare add page
+                // prepare add page, its copy list filled anew from the saved profiles
+                sAddProfile.Loaded = false;
                 LoadAddProfile();
 
                 SubPageAfterFade = 0;
@@ -412,7 +413,9 @@ namespace GProfile
                 {
                     if (aitem.Selected)
                     {
-                        profAddEdit = aitem.Profile;
+                        // A copy read from the registry, so Cancel leaves the listed profile as saved.
+                        profAddEdit = new AProfile();
+                        profAddEdit.Load(aitem.Profile.ID.ToString("000"));
                     }
                 }                
 
@@ -520,11 +523,8 @@ namespace GProfile
             }
             else if (item == "options")
             {
-                // prepare
-                if (!sSettings.Loaded)
-                {
-                    LoadOptions();
-                }
+                // prepare, from the saved options each time
+                LoadOptions();
 
                 PosOptions();
 

@@ -25,12 +25,11 @@ namespace GProfile.Tests
             if (process != null)
                 return;
             string dir = AppDomain.CurrentDomain.BaseDirectory;
-            // One left by an earlier run would hold the port.
-            Process.Start("pkill", "-f GProfileSvc.exe").WaitForExit();
             process = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(dir, "GProfileSvc.exe") + "\"") { UseShellExecute = false, RedirectStandardOutput = true });
             process.OutputDataReceived += (s, e) => { if (e.Data != null) lines.Add(e.Data); };
             process.BeginOutputReadLine();
-            AppDomain.CurrentDomain.ProcessExit += delegate { process.Kill(); };
+            // The tests run in their own domain, which is unloaded when the run ends.
+            AppDomain.CurrentDomain.DomainUnload += delegate { process.Kill(); };
             Assert(Received("listening on 19846"));
             if (!Directory.Exists("/Windows"))
                 Process.Start("ln", "-sfn \"" + Path.Combine(dir, "Windows") + "\" /Windows").WaitForExit();

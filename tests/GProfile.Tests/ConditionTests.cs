@@ -134,6 +134,10 @@ namespace GProfile.Tests
             Assert.True(work.Visible);
             app.Tap(work);
             app.Tap("btnOKBig");
+            app.Tap(Items.Single(), 150);
+            app.Tap("btnEdit");
+            app.Tap("chkStatBusy");
+            app.Tap("btnOKBig");
             RegistryKey k = SavedCondition();
             Assert.Equal(new object[] { 1, "True" }, new[] { k.GetValue("Type"), k.GetValue("StatusFree") });
             Assert.Equal("True", k.OpenSubKey("Categories").GetValue("Work"));

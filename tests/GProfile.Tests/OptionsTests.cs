@@ -36,7 +36,7 @@ namespace GProfile.Tests
                 Assert.True(app.Get<ARadio>("chkForever").Checked);
                 app.Tap("chkTimeLimited");
                 Assert.False(app.Get<ARadio>("chkForever").Checked);
-                app.Tap("nmrActivate", 20);
+                app.Type("nmrActivate", "1");
                 for (int i = 0; i < 3; i++)
                     app.Tap("nmrActivateMinute", 106);
                 app.Tap("btnOKBig");
@@ -61,6 +61,10 @@ namespace GProfile.Tests
             {
                 app.Menu("options");
                 Assert.Equal("pOptions/sSettings", app.Page);
+                app.Tap("chkActivateDefault");
+                app.Tap("btnCancel");
+                app.Menu("options");
+                Assert.False(app.Get<AChkBox>("chkActivateDefault").Checked);
                 Assert.Equal("English", app.Get<ADropDown>("cmbLang").Items.Cast<ADropDown.ADropDownItem>().Single().DText);
                 app.Type("txtPIN", "4321");
                 app.Tap("chkDebugMode");

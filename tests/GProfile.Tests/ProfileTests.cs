@@ -51,15 +51,20 @@ namespace GProfile.Tests
             using (App app = new App())
             {
                 app.Menu("add");
+                app.Tap("btnOKBig");
+                app.Tap("btnOK");
+                app.Until(() => app.Profiles.Length == 2);
+                app.Menu("add");
+                Assert.Equal(2, app.Get<ADropDown>("drpAddProfile").Items.Count);
                 app.Tap("chkCopyProfile");
                 Assert.False(app.Get<ARadio>("chkAddProfile").Checked);
                 app.Tap("chkAddProfile");
                 Assert.False(app.Get<ARadio>("chkCopyProfile").Checked);
                 app.Tap("chkCopyProfile");
-                app.Choose("drpAddProfile", 0);
+                app.Choose("drpAddProfile", app.Get<ADropDown>("drpAddProfile").Items.Cast<ADropDown.ADropDownItem>().ToList().FindIndex(i => i.DName == "999"));
                 app.Tap("btnOKBig");
                 app.Tap("btnOK");
-                RegistryKey k = AppKey.Open("000");
+                RegistryKey k = AppKey.Open("001");
                 Assert.Equal(new object[] { Variables.Languages[15], 2, "True" }, new[] { k.GetValue("Name"), k.GetValue("Volume"), k.GetValue("Wifi") });
             }
         }
@@ -78,7 +83,7 @@ namespace GProfile.Tests
                 Assert.True(volume.Visible);
                 app.Drag(volume.Left + 5, volume.Top + 10, volume.Left + volume.Width * 37 / 100, volume.Top + 10);
                 Assert.Equal(0, volume.Value % 5);
-                Assert.InRange(volume.Value, 25, 40);
+                Assert.InRange(volume.Value, 30, 50);
                 app.Drag(volume.Left + 5, volume.Top + 10, volume.Left + volume.Width + 50, volume.Top + 10);
                 Assert.Equal(100, volume.Value);
                 app.Tap("chkNormal");
@@ -103,6 +108,10 @@ namespace GProfile.Tests
                 Assert.True(app.Get<ASwitch>("tglBT").Visible);
                 app.Tap("tglBT");
                 Assert.True(app.Get<AButton>("btnBTVisible").Visible || app.Get<AButton>("btnBTInvisible").Visible);
+                app.Tap("btnBTInvisible");
+                app.Tap("chkBT");
+                Assert.DoesNotContain(app.Get<ALabel>("lblBTVisible"), app.Get<ASubPage>("sConnectivity").Movable.Cast<AControl>());
+                app.Tap("chkBT");
                 app.Tap("btnOK");
                 RegistryKey k = AppKey.Open("999");
                 Assert.Equal(new object[] { "True", "True", "True", "True" }, new[] { k.GetValue("Wifi"), k.GetValue("tWifi"), k.GetValue("Bluetooth"), k.GetValue("tBluetooth") });
@@ -204,7 +213,14 @@ namespace GProfile.Tests
                 ADropDown events = app.Get<ADropDown>("drpNotifications");
                 Assert.Contains(events.Items.Cast<ADropDown.ADropDownItem>(), i => i.DText == "SMS");
                 Assert.Contains(app.Get<ADropDown>("drpRingTone").Items.Cast<ADropDown.ADropDownItem>(), i => i.DName.EndsWith("chime.wav"));
-                app.Choose("drpNotifications", events.Items.Cast<ADropDown.ADropDownItem>().ToList().FindIndex(i => i.DText == "SMS"));
+                int sms = events.Items.Cast<ADropDown.ADropDownItem>().ToList().FindIndex(i => i.DText == "SMS");
+                app.Choose("drpNotifications", sms);
+                app.Tap("chkChangeEvent");
+                app.Tap("btnCancel");
+                app.Edit("Base");
+                app.Next("sNotifications");
+                app.Choose("drpNotifications", sms);
+                Assert.False(app.Get<AChkBox>("chkChangeEvent").Checked);
                 Assert.True(app.Get<AChkBox>("chkEventVibrate").Checked);
                 app.Tap("chkChangeEvent");
                 app.Tap("chkEventVibrate");
@@ -239,16 +255,20 @@ namespace GProfile.Tests
                 App.Answer(DialogResult.OK, f => Pick(f, "Work: +49 30 7654321"));
                 app.Tap("btnBrowseNumber");
                 Assert.Equal("+49 30 7654321", app.Get<ATxtBox>("txtAddNumber").Text);
+                app.Tap("txtAddNumber");
+                app.Tap("btnOKBig");
+                app.Tap("btnAdd");
+                app.Type("txtAddNumber", "555 125");
                 app.Tap("btnOKBig");
                 app.Tap(app.Pages.CurrentSubpage.Movable.OfType<AContactItem>().First());
                 app.Tap("btnEdit");
                 app.Type("txtAddNumber", "555 124");
                 app.Tap("btnOKBig");
-                Assert.Equal(new[] { "555 124", "+49 30 7654321" }, app.Pages.CurrentSubpage.Movable.OfType<AContactItem>().Select(c => c.Number));
+                Assert.Equal(new[] { "555 124", "+49 30 7654321", "555 125" }, app.Pages.CurrentSubpage.Movable.OfType<AContactItem>().Select(c => c.Number));
                 app.Tap("btnOK");
                 RegistryKey k = AppKey.Open(@"999\CallFilterList");
                 Assert.Equal(2, AppKey.Open("999").GetValue("CallFilter"));
-                Assert.Equal(new object[] { "555 124", "+49 30 7654321" }, new[] { k.GetValue(Variables.Languages[153]), k.GetValue("Ann Archer") });
+                Assert.Equal(new object[] { "555 124", "+49 30 7654321", "555 125" }, new[] { k.GetValue(Variables.Languages[153]), k.GetValue("Ann Archer"), k.GetValue(Variables.Languages[153] + " 2") });
             }
         }
     }
