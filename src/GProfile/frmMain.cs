@@ -523,10 +523,8 @@ namespace GProfile
             }
             else if (item == "options")
             {
-                // prepare, from the saved options each time
+                // prepare, from the saved options each time; LoadOptions lays the page out too
                 LoadOptions();
-
-                PosOptions();
 
                 PageAfterFade = frmM.PageID("pOptions");
                 SubPageAfterFade = 0;
