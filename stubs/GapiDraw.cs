@@ -89,9 +89,16 @@ namespace GapiDrawNet
         {
             if (src == null || dest.Width <= 0 || dest.Height <= 0 || srcRect.Width <= 0 || srcRect.Height <= 0)
                 return;
-            // By corner points: libgdiplus leaves the height unscaled when a rectangle keeps the width.
             using (Graphics g = Open(copy && attr == null))
-                g.DrawImage(src, new[] { dest.Location, new Point(dest.Right, dest.Top), new Point(dest.Left, dest.Bottom) }, srcRect, GraphicsUnit.Pixel, attr);
+            {
+                // libgdiplus leaves the height unscaled when a blit keeps the width, so such a
+                // stretch is drawn as 1:1 rows.
+                if (dest.Width == srcRect.Width && dest.Height != srcRect.Height)
+                    for (int y = 0; y < dest.Height; y++)
+                        g.DrawImage(src, new Rectangle(dest.X, dest.Y + y, dest.Width, 1), srcRect.X, srcRect.Y + y * srcRect.Height / dest.Height, srcRect.Width, 1, GraphicsUnit.Pixel, attr);
+                else
+                    g.DrawImage(src, dest, srcRect.X, srcRect.Y, srcRect.Width, srcRect.Height, GraphicsUnit.Pixel, attr);
+            }
             if (attr != null)
                 attr.Dispose();
         }

@@ -44,7 +44,7 @@ namespace ACtrls
         }
 
         int KnobWidth { get { return AScale.Scale(20); } }
-        int TrackWidth { get { return Width - AScale.Scale(34); } }
+        int TrackWidth { get { return Width - AScale.Scale(40); } }
 
         /// <summary>
         /// Takes an x relative to the control: the knob's centre follows the finger along the
@@ -93,6 +93,7 @@ namespace ACtrls
             Rectangle rr = new Rectangle(Left + TrackWidth + AScale.Scale(4), Top + MouseMoveTop, Width - TrackWidth - AScale.Scale(4), Height);
             StringFormat strf = new StringFormat();
             strf.LineAlignment = StringAlignment.Center;
+            strf.FormatFlags = StringFormatFlags.NoWrap;
             bGraphics.DrawString(s, fnt, Disabled ? Brushes.Gray : ASkin.ForeColor, rr, strf);
         }
     }

@@ -262,7 +262,10 @@ namespace GProfile	{
 		public virtual void Load(string Path) {
 			RegistryKey k = Registry.CurrentUser.OpenSubKey(@"Software\syvarel\G-Profile_v1\" + Path, false);
 			if(	k != null ) {
-				foreach (string s in k.GetSubKeyNames()) {
+				// Names are sorted, so conditions come back in the order they were saved.
+				string[] names = k.GetSubKeyNames();
+				Array.Sort(names);
+				foreach (string s in names) {
 					if (s.ToLower() != "programs" &&
 						s.ToLower() != "close" &&
 						s.ToLower() != "notifications" &&
@@ -293,7 +296,9 @@ namespace GProfile	{
 
 				RegistryKey k2 = k.OpenSubKey(@"Programs", false);
 				if(k2 != null) {
-					foreach (string s in k2.GetValueNames()) {
+					string[] programs = k2.GetValueNames();
+					Array.Sort(programs);
+					foreach (string s in programs) {
 						string s1 = (string)k2.GetValue(s, "");
 						if (s1.Trim().Length > 0) {
 							EProgram p = new EProgram();

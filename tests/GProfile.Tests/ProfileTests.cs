@@ -137,13 +137,24 @@ namespace GProfile.Tests
                 app.Tap("btnEdit");
                 app.Type("txtArguments", "-y");
                 app.Tap("btnOKBig");
+                string[] order = { @"\Windows\calc.exe", @"\Windows\b.exe", @"\Windows\a.exe" };
+                foreach (string path in order.Skip(1))
+                {
+                    app.Tap("btnAdd");
+                    app.Type("txtChooseProgram", path);
+                    app.Tap("btnOKBig");
+                }
                 app.Tap("btnOK");
                 Assert.Equal(@"\Windows\calc.exe|-y", AppKey.Open(@"999\Programs").GetValue("000"));
 
                 app.Edit("Base");
                 app.Next("sProgram");
-                app.Tap(app.Pages.CurrentSubpage.Movable.OfType<ALaunchItem>().Single());
-                app.Tap("btnRemove");
+                Assert.Equal(order, app.Pages.CurrentSubpage.Movable.OfType<ALaunchItem>().Select(x => x.Path));
+                foreach (ALaunchItem launch in app.Pages.CurrentSubpage.Movable.OfType<ALaunchItem>().ToArray())
+                {
+                    app.Tap(launch);
+                    app.Tap("btnRemove");
+                }
                 Assert.Empty(app.Pages.CurrentSubpage.Movable.OfType<ALaunchItem>());
                 app.Tap("btnOK");
                 Assert.Null(AppKey.Open(@"999\Programs"));
