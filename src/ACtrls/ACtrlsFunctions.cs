@@ -84,7 +84,9 @@ namespace ACtrls
 
                 while (height > lblSize.Height && textsize > 4.0f)
                  { // 4.0f: workaround for size problems
+					Font tried = size;
 					size = new Font(size.Name, textsize, size.Style);
+					if (tried != font) tried.Dispose();
 					// Each pass creates a new Graphics, because GetTextHeight disposes it.
 					height = GetTextHeight(frm.CreateGraphics(), lblText, size, lblSize.Width);
 

@@ -183,6 +183,8 @@ namespace ACtrls
 					b = new SolidBrush(Color.Black);
 				}
 				bGraphics.DrawString(DText, fnt, b, new Rectangle(Left + AScale.Scale(16), Top + MouseMoveTop, Width - AScale.Scale(26), Height), format);
+				b.Dispose();
+				format.Dispose();
 			}
 		}
 
@@ -251,7 +253,9 @@ namespace ACtrls
                                 // width, using the height of "Lg" as the line height. Needs Owner
                                 // to be set.
                                 int h = ACtrlsFunctions.GetTextHeight(Owner.CreateGraphics(), "Lg", origFnt, Width);
+                                Font old = fnt;
                                 fnt = ACtrlsFunctions.GetFontSize(new Size(Width, h), ((ADropDownItem)Items[selIndex]).DText, origFnt, Owner);
+                                old.Dispose();
 			}
 		}
 		public override void Draw(GapiSurface Surface, int MouseMoveTop)
@@ -297,8 +301,9 @@ namespace ACtrls
 			// Nothing is drawn until an index has been set.
 			if (Items.Count > 0 && selIndex > -1)
 			{
-				myBackBufferGraphics.DrawString(((ADropDownItem)Items[selIndex]).DText, fnt, new SolidBrush(Color.FromArgb(100, 100, 100)), rTxt, format);
+				using (SolidBrush b = new SolidBrush(Color.FromArgb(100, 100, 100))) myBackBufferGraphics.DrawString(((ADropDownItem)Items[selIndex]).DText, fnt, b, rTxt, format);
 			}
+			format.Dispose();
 		}
 
 		public ASubPage SubTemp;

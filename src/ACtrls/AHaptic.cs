@@ -79,11 +79,11 @@ namespace ACtrls
 		}
 		private static Thread PatternThread;
 		/// <summary>
-		/// Starting again while a pattern runs replaces PatternThread, so the old thread is no
-		/// longer reachable by VibratePatternStop.
+		/// Starting again while a pattern runs stops the old pattern first.
 		/// </summary>
 		public static void VibratePatternStart()
 		{
+			VibratePatternStop();
 			PatternActive = true;
 			TimerVibrate=true;
 			PatternThread = new Thread(new ThreadStart(VibratePatternThread));

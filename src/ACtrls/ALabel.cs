@@ -208,7 +208,7 @@ namespace ACtrls
         /// <summary>
         /// Drops leading characters until the text fits on one line, then removes four more and
         /// prefixes "...", so the end of the text stays visible. Text shorter than four characters
-        /// after the loop makes Remove throw.
+        /// after the loop is dropped whole.
         /// </summary>
         public void TrimLeft()
         {
@@ -217,7 +217,7 @@ namespace ACtrls
             {
                 text = text.Remove(0, 1);
             }
-            text = text.Remove(0, 4);
+            text = text.Remove(0, Math.Min(4, text.Length));
             text = String.Format("...{0}", text);
         }
 

@@ -104,15 +104,16 @@ namespace ACtrls
             set
             {
                 minValue = value;
-                if (ivalue < minValue)
-                {
-                    this.Value = minValue;
-                }
                 // This goes through the MaxValue setter, whose own check cannot call back here
-                // because maxValue is now greater than minValue.
+                // because maxValue is now greater than minValue. The range is widened first, so
+                // the value is clamped into the new one.
                 if (maxValue <= minValue)
                 {
                     this.MaxValue = minValue + 1;
+                }
+                if (ivalue < minValue)
+                {
+                    this.Value = minValue;
                 }
             }
         }
@@ -130,13 +131,13 @@ namespace ACtrls
             set
             {
                 maxValue = value;
-                if (ivalue > maxValue)
-                {
-                    this.Value = maxValue;
-                }
                 if (minValue >= maxValue)
                 {
                     this.MinValue = maxValue - 1;
+                }
+                if (ivalue > maxValue)
+                {
+                    this.Value = maxValue;
                 }
             }
         }
@@ -154,16 +155,18 @@ namespace ACtrls
             set
             {
                 string newText = value;
+                int newValue;
 
                 try
                 {
-                    this.Value = Convert.ToInt32(newText);
+                    newValue = Convert.ToInt32(newText);
                 }
                 catch
                 {
                     newText = this.MinValue.ToString();
-                    this.Value = this.MinValue;
+                    newValue = this.MinValue;
                 }
+                this.Value = newValue;
 
                 // This measures the clamped and signed text held in text, not the raw input
                 // string.

@@ -92,19 +92,19 @@ namespace ACtrls
             }
             set
             {
-                // TextChanged and the caret reset to -1 run only when a LostFocus handler is
-                // attached. Without one, the caret position survives the loss of focus.
+                // Losing focus raises TextChanged and resets the caret to -1, with or without a
+                // LostFocus handler.
                 if (focused && !value)
                 {
                     if (LostFocus != null)
                     {
                         LostFocus(this);
-                        if (TextChanged != null)
-                        {
-                            TextChanged(this);
-                        }
-                        this.CursorPos = -1;
                     }
+                    if (TextChanged != null)
+                    {
+                        TextChanged(this);
+                    }
+                    this.CursorPos = -1;
                 }
                 else if (!focused)
                 {
@@ -182,11 +182,11 @@ namespace ACtrls
             {
                 if (focused)
                 {
-                    myBackBufferGraphics.FillRectangle(new System.Drawing.SolidBrush(this.FocusedColor), recBack);
+                    using (SolidBrush b = new System.Drawing.SolidBrush(this.FocusedColor)) myBackBufferGraphics.FillRectangle(b, recBack);
                 }
                 else
                 {
-                    myBackBufferGraphics.FillRectangle(new System.Drawing.SolidBrush(this.BackgroundColor), recBack);
+                    using (SolidBrush b = new System.Drawing.SolidBrush(this.BackgroundColor)) myBackBufferGraphics.FillRectangle(b, recBack);
                 }
                 this.ForegroundColor = Color.Black;
             }
@@ -202,7 +202,7 @@ namespace ACtrls
             //Text
             if (PasswortChar.Trim().Length < 1)
             {
-                myBackBufferGraphics.DrawString(text, fnt, new SolidBrush(this.ForegroundColor), recText, sf);
+                using (SolidBrush b = new SolidBrush(this.ForegroundColor)) myBackBufferGraphics.DrawString(text, fnt, b, recText, sf);
             }
             else
             {
@@ -212,16 +212,18 @@ namespace ACtrls
                     passTxt += PasswortChar;
                 }
 
-                myBackBufferGraphics.DrawString(passTxt, fnt, new SolidBrush(this.ForegroundColor), recText, sf);
+                using (SolidBrush b = new SolidBrush(this.ForegroundColor)) myBackBufferGraphics.DrawString(passTxt, fnt, b, recText, sf);
             }
 
-            if (Focused)
+            sf.Dispose();
+
+            if (Focused && CursorPos >= 0)
             {
                 if (CursorPos == 0)
                 {
                     // At position 0 the caret sits at the left padding, so no text needs to be
                     // measured.
-                    myBackBufferGraphics.DrawLine(new Pen(ForegroundColor),
+                    using (Pen p = new Pen(ForegroundColor)) myBackBufferGraphics.DrawLine(p,
                                                   this.Left + AScale.Scale(2), this.Top + AScale.Scale(7) + MouseMoveTop,
                                                   this.Left + AScale.Scale(2), this.Top + AScale.Scale(7) + MouseMoveTop + this.Rectangle.Height - AScale.Scale(13));
                 }
@@ -232,8 +234,8 @@ namespace ACtrls
                         string max = "";
                         if (PasswortChar.Trim().Length < 1)
                         {
-                            // Substring throws when CursorPos is negative or beyond the text
-                            // length. The empty catch then skips drawing the caret for that frame.
+                            // Substring throws when CursorPos is beyond the text length. The
+                            // empty catch then skips drawing the caret for that frame.
                             max = text.Substring(0, CursorPos);
                         }
                         else
@@ -247,7 +249,7 @@ namespace ACtrls
                         // The caret x position is the measured width of the text before it, masked
                         // if needed, plus the 2 scaled pixels of left padding.
                         int maxwidth = (int)myBackBufferGraphics.MeasureString(max, fnt).Width;
-                        myBackBufferGraphics.DrawLine(new Pen(ForegroundColor),
+                        using (Pen p = new Pen(ForegroundColor)) myBackBufferGraphics.DrawLine(p,
                                                       this.Left + AScale.Scale(2) + maxwidth, this.Top + AScale.Scale(7) + MouseMoveTop,
                                                       this.Left + AScale.Scale(2) + maxwidth, this.Top + AScale.Scale(7) + MouseMoveTop + this.Rectangle.Height - AScale.Scale(13));
                     }
@@ -257,7 +259,7 @@ namespace ACtrls
 
             if (Oben == null || Unten == null || Rechts == null || Links == null)
             {
-                myBackBufferGraphics.DrawRectangle(new Pen(ForegroundColor), recBack);
+                using (Pen p = new Pen(ForegroundColor)) myBackBufferGraphics.DrawRectangle(p, recBack);
             }
         }
     }
