@@ -19,7 +19,7 @@ namespace GProfileSvc
         /// <summary>
         /// Holds clients from accept until their read or close.
         /// </summary>
-        ArrayList clients = new ArrayList();
+        ArrayList clients = ArrayList.Synchronized(new ArrayList());
 
         public ANetworkServer(int port)
         {
@@ -43,6 +43,7 @@ namespace GProfileSvc
                 }
                 catch
                 {
+                    if (ss != null) ss.Close();
                     errorcount++;
                     // Gives up after the 101st failure, about five seconds of 50 ms waits, leaving
                     // the server without a listener.
@@ -64,7 +65,18 @@ namespace GProfileSvc
             try
             {
                 Socket ss2 = (Socket)ar.AsyncState;
-                Socket ssNew = ss2.EndAccept(ar);
+                Socket ssNew;
+                try
+                {
+                    ssNew = ss2.EndAccept(ar);
+                }
+                catch (SocketException)
+                {
+                    // A client that went away before it was accepted is dropped, and the server
+                    // listens on.
+                    ss2.BeginAccept(new AsyncCallback(AcceptCallback), ss2);
+                    return;
+                }
 
                 #region [ssListen.BeginAccepted]
                 bool loop = false;
