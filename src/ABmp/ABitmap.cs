@@ -98,17 +98,19 @@ namespace ABmp
 		public static Bitmap Bmp(System.IO.Stream str)
 		{
 			int ite = 0;			
+			long start = str.Position;
 			while (ite < MaxIterations)
 			{
 				try
 				{
 					++ite;
 					// After a partial read fails, the stream position may have moved, so a retry
-					// starts reading from wherever the stream now stands.
+					// starts again from where the first attempt did.
 					return new Bitmap(str);
 				}
 				catch(System.OutOfMemoryException)
 				{
+					str.Position = start;
 					GC.Collect();
 					GC.WaitForPendingFinalizers();
 				}
