@@ -197,5 +197,12 @@ namespace Microsoft.WindowsMobile.Forms
             f.Dispose();
             return r;
         }
+
+        /// <summary>
+        /// Each ShowDialog disposes its own form, so nothing is held here.
+        /// </summary>
+        public void Dispose()
+        {
+        }
     }
 }

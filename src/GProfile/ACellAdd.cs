@@ -112,7 +112,7 @@ namespace GProfile
             strf.Alignment = StringAlignment.Near;
             strf.LineAlignment = StringAlignment.Center;
 
-            if (Text != null) myBackBufferGraphics.DrawString(Text, fnt, new SolidBrush(Color.FromArgb(100, 100, 100)), rr, strf);
+            if (Text != null) using (SolidBrush b = new SolidBrush(Color.FromArgb(100, 100, 100))) myBackBufferGraphics.DrawString(Text, fnt, b, rr, strf);
         }
     }
 }

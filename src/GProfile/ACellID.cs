@@ -116,25 +116,37 @@ namespace GProfile
 			IntPtr hRil = IntPtr.Zero;
 			IntPtr hr = IntPtr.Zero;
 
-			// Cleared first so that a stale reading from an earlier call can never be reported.
+			// Cleared first so that a stale reading or signal from an earlier call can never be
+			// reported.
 			_cellTowerInfo = null;
+			waithandle.Reset();
 
 			// Only the result callback is registered. The notify callback is null and the
 			// notification class mask is 0, so no unsolicited radio events arrive.
-			hr = RIL_Initialize(1, new RILRESULTCALLBACK(rilResultCallback), null, 0, 0, out hRil);
+			hr = RIL_Initialize(1, resultCallback, null, 0, 0, out hRil);
 			if( hr != IntPtr.Zero )
 			{
 				throw new Exception("Failed to initialize RIL");
 			}
 
-			//Get the tower information
-			hr = RIL_GetCellTowerInfo(hRil);
+			try
+			{
+				//Get the tower information
+				hr = RIL_GetCellTowerInfo(hRil);
 
-			//Wait for the callback
-			waithandle.WaitOne();	
+				//Wait for the callback
+				waithandle.WaitOne();
+			}
+			finally
+			{
+				//Cleanup, also when the worker is aborted in the wait
+				RIL_Deinitialize(hRil);
+			}
 
-			//Cleanup
-			RIL_Deinitialize(hRil);
+			if (_cellTowerInfo == null)
+			{
+				throw new Exception("RIL returned an error");
+			}
 
 			//Create the cell info
 			CELLINFO cellInfo = new CELLINFO(
@@ -147,12 +159,18 @@ namespace GProfile
 				);
 
 			// The callback only runs after RIL_GetCellTowerInfo, and WaitOne blocks until it
-			// signals, so _cellTowerInfo is set by the time it is read here.
+			// signals, so _cellTowerInfo is set by the time it is read here unless the radio
+			// answered with an error.
 			return cellInfo;
 		}
 
 		static void rilResultCallback(uint dwCode, IntPtr hrCmdID, IntPtr lpData, uint cbData, uint dwParam)
 		{
+			if (dwCode != RIL_RESULT_OK)
+			{
+				waithandle.Set();
+				return;
+			}
 			RILCELLTOWERINFO rilCellTowerInfo = new RILCELLTOWERINFO();
 			// Copies the native reply into a managed object whose field order must match the
 			// native structure exactly.
@@ -206,6 +224,11 @@ namespace GProfile
 			uint cbData, 
 			uint dwParam);
 
+		const uint RIL_RESULT_OK = 1;
+		/// <summary>
+		/// Held here so the collector cannot free the callback while the radio may still call it.
+		/// </summary>
+		static RILRESULTCALLBACK resultCallback = new RILRESULTCALLBACK(rilResultCallback);
 		static RILCELLTOWERINFO _cellTowerInfo = null;
 		/// <summary>
 		/// Auto-reset, so each Set releases exactly one WaitOne and the next request waits again.

@@ -67,7 +67,7 @@ namespace GProfile
             StringFormat strf = new StringFormat();
             strf.LineAlignment = StringAlignment.Center;
             strf.Alignment = StringAlignment.Near;
-            gx.DrawString(FirstLine, fntFirstLine, new SolidBrush(Color.Black), cr, strf);
+            using (SolidBrush b = new SolidBrush(Color.Black)) gx.DrawString(FirstLine, fntFirstLine, b, cr, strf);
         }
     }
 }

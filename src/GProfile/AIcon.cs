@@ -48,10 +48,10 @@ namespace GProfile
 				return;
 			if(Pressed)
 			{
-				bGraphics.FillRectangle(new SolidBrush(PressedBrush), new Rectangle(this.Left, this.Top + MouseMoveTop, this.Width, this.Height));
+				using (SolidBrush b = new SolidBrush(PressedBrush)) bGraphics.FillRectangle(b, new Rectangle(this.Left, this.Top + MouseMoveTop, this.Width, this.Height));
 			}
 			else if(Selected)
-				bGraphics.FillRectangle(new SolidBrush(SelectedBrush), new Rectangle(this.Left, this.Top + MouseMoveTop, this.Width, this.Height));
+				using (SolidBrush b = new SolidBrush(SelectedBrush)) bGraphics.FillRectangle(b, new Rectangle(this.Left, this.Top + MouseMoveTop, this.Width, this.Height));
 			Rectangle dest = new Rectangle(Left + AScale.Scale(2),  Top + MouseMoveTop + AScale.Scale(2), Left + AScale.Scale(46), Top + MouseMoveTop + AScale.Scale(46));
 			IIcon.Draw(hdc, ref dest, null);
 		}

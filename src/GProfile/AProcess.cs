@@ -105,8 +105,10 @@ namespace GProfile
                 this.th32ParentProcessID = Util.GetUInt(aData, ParentProcessIDOffset);
                 this.pcPriClassBase = Util.GetUInt(aData, PriClassBaseOffset);
                 this.dwFlags = Util.GetUInt(aData, dwFlagsOffset);
-                // Trailing NULs are stripped so the name compares equal to a plain string.
-                this.szExeFile = Util.GetString(aData, ExeFileOffset, MAX_PATH).TrimEnd('\0');
+                // The name ends at its first NUL, so what an earlier, longer name left in the
+                // buffer is dropped and the name compares equal to a plain string. MAX_PATH
+                // characters take two bytes each.
+                this.szExeFile = Util.GetString(aData, ExeFileOffset, MAX_PATH * 2).Split('\0')[0];
                 this.th32MemoryBase = Util.GetUInt(aData, MemoryBaseOffset);
                 this.th32AccessKey = Util.GetUInt(aData, AccessKeyOffset);
             }

@@ -396,11 +396,11 @@ namespace GProfile	{
 			RegistryKey k = Registry.CurrentUser.OpenSubKey(@"Software\syvarel\G-Profile_v1", true);
 			if(k == null) {
 				k = Registry.CurrentUser.OpenSubKey(@"Software", true);
-				k.CreateSubKey("syvarel");
+				k.CreateSubKey("syvarel").Close();
 				k.Flush();
 				k.Close();
 				k = Registry.CurrentUser.OpenSubKey(@"Software\syvarel", true);
-				k.CreateSubKey("G-Profile_v1");
+				k.CreateSubKey("G-Profile_v1").Close();
 				k.Flush();
 				k.Close();
 				k = Registry.CurrentUser.OpenSubKey(@"Software\syvarel\G-Profile_v1", true);

@@ -60,6 +60,7 @@ namespace GProfile
 		{
 			if (thr != null)
 			{
+				if (WinMo6) SndStop(SND_SCOPE_PROCESS, IntPtr.Zero); else PlaySound(null, IntPtr.Zero, 0);
 				thr.Abort();
 				thr = null;
 
@@ -92,6 +93,9 @@ namespace GProfile
 		{
 			if (thr != null)
 			{
+				// Aborting cannot interrupt the blocking native call, so the sound is stopped
+				// there first.
+				if (WinMo6) SndStop(SND_SCOPE_PROCESS, IntPtr.Zero); else PlaySound(null, IntPtr.Zero, 0);
                 thr.Abort();
 				thr = null;
 			}
@@ -104,7 +108,7 @@ namespace GProfile
 			try
 			{
 				// Blocks this thread until the sound ends, which is why it runs off the calling
-				// thread. Stop ends it by aborting the thread.
+				// thread. Stop ends it with SndStop.
 				SndPlaySync(File2Play, 0);
 			}
 			catch {}

@@ -403,6 +403,7 @@ namespace GProfile
             {
                 flag = false;
             }
+            socket.Close();
             if (!flag && ThrowError)
             {
                 MessageBox.Show("Can't reach G-Profile service!", "G-Profile");

@@ -284,6 +284,7 @@ namespace GProfile
 				{
 					bSuccess=false;
 				}
+				s.Close();
 				if (!bSuccess)
 					System.Windows.Forms.MessageBox.Show("Can't reach G-Profile service!","G-Profile");
 			}
@@ -593,7 +594,7 @@ namespace GProfile
 					// The path is split at its last backslash: "\Windows\app.exe" shows "app.exe"
 					// plus the arguments, with the folder "\Windows" below.
 					au.FirstLine=txtChooseProgram.Text.Trim().Substring(txtChooseProgram.Text.Trim().LastIndexOf("\\")+1) + " " + txtArguments.Text;
-					au.SecondLine=txtChooseProgram.Text.Trim().Substring(0,txtChooseProgram.Text.Trim().LastIndexOf("\\"));
+					au.SecondLine=txtChooseProgram.Text.Trim().Substring(0,Math.Max(0,txtChooseProgram.Text.Trim().LastIndexOf("\\")));
 					au.Arguments=txtArguments.Text;
 					au.Path=txtChooseProgram.Text;
 					if (au.FirstLine!=null && au.FirstLine.Length>0)
@@ -611,7 +612,7 @@ namespace GProfile
 						if (cnt==launchEditID.Index)
 						{
 							item.FirstLine=txtChooseProgram.Text.Trim().Substring(txtChooseProgram.Text.Trim().LastIndexOf("\\")+1) + " " + txtArguments.Text;
-							item.SecondLine=txtChooseProgram.Text.Trim().Substring(0,txtChooseProgram.Text.Trim().LastIndexOf("\\"));
+							item.SecondLine=txtChooseProgram.Text.Trim().Substring(0,Math.Max(0,txtChooseProgram.Text.Trim().LastIndexOf("\\")));
 							item.Arguments=txtArguments.Text;
 							item.Path=txtChooseProgram.Text;
 							break;
@@ -853,6 +854,7 @@ namespace GProfile
 			{
 				bSuccess=false;
 			}
+			s.Close();
 			if (!bSuccess)
 				System.Windows.Forms.MessageBox.Show("Can't reach G-Profile service!","G-Profile");
 			// The second listener is optional, so the socket is recreated and any error is
@@ -865,6 +867,7 @@ namespace GProfile
 				s.Send(bBuffer,bBuffer.Length,SocketFlags.None);
 			}
 			catch {}
+			s.Close();
 			// The 500 ms pause keeps ReloadSending set a little longer, which spaces out
 			// back-to-back reloads.
 			Thread.Sleep(500);

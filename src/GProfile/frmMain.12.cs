@@ -93,6 +93,18 @@ namespace GProfile
 
         private void Server_OnCommandReceived(string text)
         {
+            // The command arrives on a network thread, while the profile list and the label
+            // belong to the UI thread. Errors during shutdown are swallowed.
+            if (InvokeRequired)
+            {
+                try
+                {
+                    Invoke(new CommandReceived(Server_OnCommandReceived), text);
+                }
+                catch { }
+                return;
+            }
+
             // Remote commands are ignored until first-run setup has finished, since the profile
             // list may not exist yet.
             if (FirstRun)
@@ -121,8 +133,7 @@ namespace GProfile
                     if (!found)
                         lblActiveProfile.Text = "";
 
-                    // This call comes from the network server rather than the UI thread, so the
-                    // repaint is marshalled with Invoke. Errors during shutdown are swallowed.
+                    // The repaint goes through Invoke. Errors during shutdown are swallowed.
                     try
                     {
                         Invoke(OnAllRefresh);

@@ -132,6 +132,13 @@ namespace GProfile
                         FadeOutLeft = 0;
                     }
                 }
+                else if (FadeDirection == AFadeDirection.Blend)
+                {
+                    // A blend has no snapshot of the outgoing page: the incoming one is shown in
+                    // one frame.
+                    Display.BackBuffer.BltFast(0, 0, FadeInImage);
+                    FadeOut = false;
+                }
 
 
                 IntPtr hdcF = Display.BackBuffer.GetDC();
@@ -342,8 +349,8 @@ namespace GProfile
                 barRect.Height = (int)((double)thisS.MovableRect.Height / barm * backRect.Height + .5);
                 barRect.Y = (int)((double)(AForm.MouseMoveTop *-1)/barm * backRect.Height + .5) + backRect.Top;
 
-                bGraphics.FillRectangle(new SolidBrush(Color.LightGray), backRect);
-                bGraphics.FillRectangle(new SolidBrush(Color.Gray), barRect);
+                using (SolidBrush b = new SolidBrush(Color.LightGray)) bGraphics.FillRectangle(b, backRect);
+                using (SolidBrush b = new SolidBrush(Color.Gray)) bGraphics.FillRectangle(b, barRect);
 
             }
 
@@ -672,7 +679,7 @@ namespace GProfile
             AForm.MouseMoveTop = 0;
 
             // The incoming page is rendered into FadeInImage only when it has no cached bitmap of
-            // the transition size.
+            // the transition size; otherwise the cached bitmap is copied in.
             if (thisS.CachedBmp == null || !(thisS.CachedBmp.Size == PaintRect.Size))
             {
                 if (Wallpaper != null)
@@ -685,6 +692,15 @@ namespace GProfile
                 using (Graphics bGraphics = Graphics.FromHdc(hdc))
                 {
                     DoGraphicsOnPaint(bGraphics, thisS, PaintRect);
+                }
+                FadeInImage.ReleaseDC(hdc);
+            }
+            else
+            {
+                IntPtr hdc = FadeInImage.GetDC();
+                using (Graphics bGraphics = Graphics.FromHdc(hdc))
+                {
+                    bGraphics.DrawImage(thisS.CachedBmp, 0, 0);
                 }
                 FadeInImage.ReleaseDC(hdc);
             }

@@ -215,13 +215,14 @@ namespace GProfile
 				{
 					// Import config
 					Cursor.Current = Cursors.WaitCursor;
+					System.IO.StreamReader sr = null;
 					try
 					{
 						// Import expects one setting per line as "d,name=value" for integers or
 						// "s,name=value" for strings; the first two characters are skipped
 						// blindly, so any other prefix length breaks the key. A line without "="
 						// throws and aborts the whole import.
-						System.IO.StreamReader sr = new System.IO.StreamReader((string)Items[0], System.Text.Encoding.Default);
+						sr = new System.IO.StreamReader((string)Items[0], System.Text.Encoding.Default);
 						string ln = "";
 						while((ln = sr.ReadLine()) != null)
 						{
@@ -285,13 +286,15 @@ namespace GProfile
 													// cur minus last leaves "\Sub", the new child path
 													// relative to the parent key just opened.
 													if(last.Length > 0)
-														k.CreateSubKey(cur.Remove(0, last.Length));
+														k.CreateSubKey(cur.Remove(0, last.Length)).Close();
 													else
-														k.CreateSubKey(cur.Replace(@"\",""));
+														k.CreateSubKey(cur.Replace(@"\","")).Close();
 													k.Flush();
 													k.Close();
 												}
 											}
+											else
+												k.Close();
 											last = cur;
 										}
 									}
@@ -315,6 +318,8 @@ namespace GProfile
 					}
 					catch(Exception ex)
 					{
+						if(sr != null)
+							sr.Close();
 						Cursor.Current = Cursors.Default;
 						MessageBox.Show(Variables.Languages[139] + "\r\n" + ex.InnerException + "\r\n" + ex.Message, "G-Alarm");
 					}

@@ -101,6 +101,7 @@ namespace GProfile
 				}
 				else
 				{
+					chooseContactDialog.Dispose();
 					chooseContactDialog = new ChooseContactDialog();
 					chooseContactDialog.Owner = this;
 					chooseContactDialog.ChoosePropertyOnly = true;
@@ -127,6 +128,7 @@ namespace GProfile
 					}
 				}
 			}
+			chooseContactDialog.Dispose();
 			// Only the scrolling area is redrawn; the fixed button row is unchanged here.
 			this.Invalidate(this.sAddNumber.MovableRect);
 		}
@@ -395,6 +397,7 @@ namespace GProfile
 				};
 			frmOpen frmOpen = new frmOpen(title, Wallpaper, Display, baseForm, extensions, false, false, false, "");
 			frmOpen.ShowDialog();
+			frmOpen.Dispose();
 		}
 
 		private void PosLaunchWindow()
@@ -526,6 +529,7 @@ namespace GProfile
 				};
 			frmOpen frmOpen = new frmOpen(title, Wallpaper, Display, baseForm, extensions, false, false, false, "");
 			frmOpen.ShowDialog();
+			frmOpen.Dispose();
 		}
 
 		private void btnBrowseWindow_MouseUp(object sender, MouseEventArgs e, bool Movable)

@@ -342,7 +342,7 @@ namespace GProfile
 					// arguments. For example, "\Program Files\App\app.exe" with "-x" gives
 					// "app.exe -x", and the second line gives the folder "\Program Files\App".
 					lItem.FirstLine = eP.Name.Trim().Substring(eP.Name.Trim().LastIndexOf("\\") + 1) + " " + eP.Arguments;
-					lItem.SecondLine = eP.Name.Trim().Substring( 0, eP.Name.Trim().LastIndexOf("\\"));
+					lItem.SecondLine = eP.Name.Trim().Substring( 0, Math.Max(0, eP.Name.Trim().LastIndexOf("\\")));
 					if (lItem.FirstLine != null && lItem.FirstLine.Length > 0)
 					{
 						lItem.MouseUp += new AControl.MouseUpHandler(LaunchItem_MouseUp);

@@ -48,13 +48,13 @@ namespace GProfile
 			// play sound field.
 			BrowseRingTone = true;
 			// Windows Mobile 6 accepts more sound formats; other systems offer wav only.
-			new frmOpen("Select a file", Wallpaper, Display, this, SoundPlayer.WinMo6 ? new string[6] { "wav", "mp3", "wma", "ogg", "aac", "mp4" } : new string[1] { "wav" }, false, false, false, "").ShowDialog();
+			using (frmOpen frmO = new frmOpen("Select a file", Wallpaper, Display, this, SoundPlayer.WinMo6 ? new string[6] { "wav", "mp3", "wma", "ogg", "aac", "mp4" } : new string[1] { "wav" }, false, false, false, "")) frmO.ShowDialog();
 		}
 
 		private void btnNotBrowsePlaySound_MouseUp(object sender, MouseEventArgs e, bool Movable)
 		{
 			BrowseRingTone = false;
-			new frmOpen("Select a file", Wallpaper, Display, this, SoundPlayer.WinMo6 ? new string[6] { "wav", "mp3", "wma", "ogg", "aac", "mp4" } : new string[1] { "wav" }, false, false, false, "").ShowDialog();
+			using (frmOpen frmO = new frmOpen("Select a file", Wallpaper, Display, this, SoundPlayer.WinMo6 ? new string[6] { "wav", "mp3", "wma", "ogg", "aac", "mp4" } : new string[1] { "wav" }, false, false, false, "")) frmO.ShowDialog();
 		}
 
 		private void chkReminders_CheckedChanged(object sender)
@@ -581,7 +581,7 @@ namespace GProfile
 
 		private void btnBrowseSoundfile_MouseUp(object sender, MouseEventArgs e, bool Movable)
 		{
-			new frmOpen("Select a file", Wallpaper, Display, this, SoundPlayer.WinMo6 ? new string[3] { "wav", "mp3", "wma" } : new string[1] { "wav" }, false, false, false, "").ShowDialog();
+			using (frmOpen frmO = new frmOpen("Select a file", Wallpaper, Display, this, SoundPlayer.WinMo6 ? new string[3] { "wav", "mp3", "wma" } : new string[1] { "wav" }, false, false, false, "")) frmO.ShowDialog();
 		}
 	}
 }

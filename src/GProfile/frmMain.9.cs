@@ -375,12 +375,14 @@ namespace GProfile
             IsImport = true;
             frmOpen frmO = new frmOpen("Select a file", Wallpaper, Display, this, new string[] { "agi" }, false, false, false, "");
             frmO.ShowDialog();
+            frmO.Dispose();
         }
         private void btnExport_MouseUp(object sender, MouseEventArgs e, bool Movable)
         {
             IsImport = false;
             frmOpen frmO = new frmOpen("Export to", Wallpaper, Display, this, new string[] { "blub" }, false, false, true, "");
             frmO.ShowDialog();
+            frmO.Dispose();
         }
 
         /// <summary>
@@ -740,10 +742,11 @@ namespace GProfile
                 PosAddEdit(pAddEdit.SubpageID("sCallFilter"));
             }
             
-			// Nothing is selected after a removal, so both buttons are disabled, matching what
-			// AnythingSelected would decide.
+			// Nothing is selected after a removal, so both buttons are disabled; after a "No" the
+			// item stays selected, and AnythingSelected enables them again.
 			btnEdit.Disabled = true;
 			btnRemove.Disabled = true;
+			AnythingSelected();
             this.Invalidate();
         }
 	}

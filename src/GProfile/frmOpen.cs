@@ -630,9 +630,9 @@ namespace GProfile
           ao.Owner = this;
           ao.Directory = true;
           ao.Top = thisS.GetNextMovableY() / AScale.Ratio;
-          // The item text is the path with CurDir and every backslash removed. For example, "\My
+          // The item text is the name after the path's last backslash. For example, "\My
           // Documents\a.wav" in "\My Documents" becomes "a.wav".
-          ao.Text = ss.Replace(CurDir, "").Replace(@"\", "");
+          ao.Text = ss.Substring(ss.LastIndexOf(@"\") + 1);
           ao.MouseUp += new AControl.MouseUpHandler(this.ao_MouseUp);
           // Folder check marks survive rescans through CheckedFolders, which holds full folder
           // paths.
@@ -669,14 +669,14 @@ namespace GProfile
               AOpenItem ao = new AOpenItem();
               ao.Owner = this;
               ao.Top = thisS.GetNextMovableY() / AScale.Ratio;
-              ao.Text = ss.Replace(CurDir, "").Replace(@"\", "");
+              ao.Text = ss.Substring(ss.LastIndexOf(@"\") + 1);
               ao.MouseUp += new AControl.MouseUpHandler(this.aoFile_MouseUp);
 
               if (!Preview)
               {
                 Icon ico = frmOpen.ExtractIconFromExe(ss, true);
                 if (ico != null)
-                  ao.TransformIcon(ico);
+                  using (ico) ao.TransformIcon(ico);
               }
 
               // This restores the check mark when returning to a folder whose files are already in
@@ -891,8 +891,8 @@ namespace GProfile
           {
             for (int i = 0; i < FileTypes.Length; i++)
             {
-              // Here the type is matched as a bare suffix without a leading dot, unlike ScanDir.
-              if (ss.ToLower().EndsWith(FileTypes[i]))
+              // The type is matched as a ".ext" suffix, as in ScanDir.
+              if (ss.ToLower().EndsWith("." + FileTypes[i]))
               {
                 Add = true;
                 break;
@@ -930,9 +930,9 @@ namespace GProfile
           System.Collections.ArrayList newChecked = new System.Collections.ArrayList();
           foreach (string ss in Checked)
           {
-            // Unchecking a folder removes every selected path that starts with that folder's path,
-            // including files added by AddDir from its subfolders.
-            if (!ss.StartsWith(directory + @"\" + v.Text))
+            // Unchecking a folder removes every selected path inside that folder, including files
+            // added by AddDir from its subfolders, but none of a sibling that shares its prefix.
+            if (!ss.StartsWith(directory + @"\" + v.Text + @"\"))
               newChecked.Add(ss);
           }
 
@@ -1871,9 +1871,12 @@ namespace GProfile
 
         if (lblCurrent != null)
         {
-          // A resize clears the list and rescans, so rows are rebuilt at the new width.
+          // A resize clears the list and rescans, so rows are rebuilt at the new width. The
+          // thumbnail thread walks the list, so it is stopped first; the label may hold a
+          // shortened path, so the folder comes from CurrentDir.
+          if (thr != null) thr.Abort();
           this.sPage.Movable.Clear();
-          ScanDir(lblCurrent.Text);
+          ScanDir(CurrentDir);
         }
       }
     }

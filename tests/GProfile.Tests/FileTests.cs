@@ -65,6 +65,28 @@ namespace GProfile.Tests
         }
 
         [Fact]
+        public void BrowserShowsAFolderNamedLikeItsParentWhole()
+        {
+            AppKey.Open().SetValue("LastFolder", @"\Windows");
+            using (App app = new App())
+            {
+                Directory.CreateDirectory("/Windows/WindowsSounds");
+                try
+                {
+                    app.Edit("Base");
+                    app.Next("sProgram");
+                    app.Tap("btnAdd");
+                    App.Answer(DialogResult.Cancel, f => Item(new App(f), "WindowsSounds"));
+                    app.Tap("btnBrowseLaunch");
+                }
+                finally
+                {
+                    Directory.Delete("/Windows/WindowsSounds");
+                }
+            }
+        }
+
+        [Fact]
         public void ExportedSettingsComeBackOnImport()
         {
             using (App app = new App())

@@ -137,7 +137,7 @@ namespace GProfile.Tests
                 app.Tap("btnEdit");
                 app.Type("txtArguments", "-y");
                 app.Tap("btnOKBig");
-                string[] order = { @"\Windows\calc.exe", @"\Windows\b.exe", @"\Windows\a.exe" };
+                string[] order = { @"\Windows\calc.exe", @"\Windows\b.exe", "a.exe" };
                 foreach (string path in order.Skip(1))
                 {
                     app.Tap("btnAdd");
