@@ -58,14 +58,7 @@ namespace GProfile
 
 		public static void Play(string File)
 		{
-			if (thr != null)
-			{
-				if (WinMo6) SndStop(SND_SCOPE_PROCESS, IntPtr.Zero); else PlaySound(null, IntPtr.Zero, 0);
-				thr.Abort();
-				thr = null;
-
-                IsPlaying = false;
-			}
+			Stop();
 
 			// A missing file plays nothing and leaves IsPlaying false.
 			if (System.IO.File.Exists(File))
