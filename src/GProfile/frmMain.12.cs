@@ -413,12 +413,12 @@ namespace GProfile
             if (!(MouseDownCtrl is ATxtBox) && !(MouseDownCtrl is ANumeric))
             {
                 foreach (AControl act in sp.Movable)
-                    if ((object)act != sender)
+                    if (act != sender)
                         if (act is ATxtBox && ((ATxtBox)act).Focused)
                             ((ATxtBox)act).Focused = false;
                         else if (act is ANumeric && ((ANumeric)act).Focused)
                             ((ANumeric)act).Focused = false;
-                if (txtName != null && txtName.Focused && sender != (object)txtName)
+                if (txtName != null && txtName.Focused && sender != txtName)
                     txtName.Focused = false;
             }
         }
@@ -731,12 +731,12 @@ namespace GProfile
             if (frmM.CurrentPage.Name == "pCondProgram")
             {
                 foreach (ACloseItem ci in sCondProgram.Movable)
-                    ci.Selected = ((object)ci == sender);
+                    ci.Selected = (ci == sender);
             }
             else
             {
                 foreach (ACloseItem ci in sClose.Movable)
-                    ci.Selected = ((object)ci == sender);
+                    ci.Selected = (ci == sender);
             }
 
             btnEdit.Disabled = false;

@@ -129,7 +129,7 @@ namespace GProfile
         {
             foreach (AAddConditionItem L in this.sAddCondition.Movable)
             {
-                L.Selected = ((object)L == sender);
+                L.Selected = (L == sender);
             }
             this.Invalidate(this.sAddCondition.MovableRect);
         }
@@ -180,8 +180,8 @@ namespace GProfile
                 // The double cast through object throws InvalidCastException unless condAddEdit is
                 // a time rule. Set condAddEdit to the rule being added or edited before this
                 // screen loads.
-                this.clkStart.Hour = ((AConditions.CTime)(object)this.condAddEdit).StartHour;
-                this.clkStart.Minute = ((AConditions.CTime)(object)this.condAddEdit).StartMinute;
+                this.clkStart.Hour = ((AConditions.CTime)this.condAddEdit).StartHour;
+                this.clkStart.Minute = ((AConditions.CTime)this.condAddEdit).StartMinute;
 
                 this.lblCondTimeEnd = new ALabel();
                 this.lblCondTimeEnd.Owner = this;
@@ -192,8 +192,8 @@ namespace GProfile
 
                 this.clkEnd = new AClock();
                 this.clkEnd.Owner = this;
-                this.clkEnd.Hour = ((AConditions.CTime)(object)this.condAddEdit).EndHour;
-                this.clkEnd.Minute = ((AConditions.CTime)(object)this.condAddEdit).EndMinute;
+                this.clkEnd.Hour = ((AConditions.CTime)this.condAddEdit).EndHour;
+                this.clkEnd.Minute = ((AConditions.CTime)this.condAddEdit).EndMinute;
                 #endregion
 
                 #region chkMo, chkTu, chkWe, chkTh, chkFr, chkSa, chkSu
@@ -205,31 +205,31 @@ namespace GProfile
                 
                 this.chkMo = new ASmallChkBox();
                 this.chkMo.Text = dt.ToString("ddd");
-                this.chkMo.Checked = ((AConditions.CTime)(object)this.condAddEdit).Mo;
+                this.chkMo.Checked = ((AConditions.CTime)this.condAddEdit).Mo;
 
                 this.chkTu = new ASmallChkBox();
                 this.chkTu.Text = dt.AddDays(1).ToString("ddd");
-                this.chkTu.Checked = ((AConditions.CTime)(object)this.condAddEdit).Tu;
+                this.chkTu.Checked = ((AConditions.CTime)this.condAddEdit).Tu;
 
                 this.chkWe = new ASmallChkBox();
                 this.chkWe.Text = dt.AddDays(2).ToString("ddd");
-                this.chkWe.Checked = ((AConditions.CTime)(object)this.condAddEdit).We;
+                this.chkWe.Checked = ((AConditions.CTime)this.condAddEdit).We;
 
                 this.chkTh = new ASmallChkBox();
                 this.chkTh.Text = dt.AddDays(3).ToString("ddd");
-                this.chkTh.Checked = ((AConditions.CTime)(object)this.condAddEdit).Th;
+                this.chkTh.Checked = ((AConditions.CTime)this.condAddEdit).Th;
 
                 this.chkFr = new ASmallChkBox();
                 this.chkFr.Text = dt.AddDays(4).ToString("ddd");
-                this.chkFr.Checked = ((AConditions.CTime)(object)this.condAddEdit).Fr;
+                this.chkFr.Checked = ((AConditions.CTime)this.condAddEdit).Fr;
 
                 this.chkSa = new ASmallChkBox();
                 this.chkSa.Text = dt.AddDays(5).ToString("ddd");
-                this.chkSa.Checked = ((AConditions.CTime)(object)this.condAddEdit).Sa;
+                this.chkSa.Checked = ((AConditions.CTime)this.condAddEdit).Sa;
                 
                 this.chkSu = new ASmallChkBox();
                 this.chkSu.Text = dt.AddDays(6).ToString("ddd");
-                this.chkSu.Checked = ((AConditions.CTime)(object)this.condAddEdit).Su;
+                this.chkSu.Checked = ((AConditions.CTime)this.condAddEdit).Su;
                 #endregion
 
                 this.sCondTime.Loaded = true;
@@ -362,25 +362,25 @@ namespace GProfile
                     // condAddEdit must be an appointment rule here, or the cast throws. The
                     // checkbox says whether the status counts at all. The switch beside it holds a
                     // second setting and is shown only while the checkbox is ticked.
-                    this.chkStatFree.Checked = ((AConditions.CAppt)(object)this.condAddEdit).StatusFree;
+                    this.chkStatFree.Checked = ((AConditions.CAppt)this.condAddEdit).StatusFree;
                     this.chkStatFree.CheckedChanged += new AChkBox.CheckedChangedHandler(this.chkStatFree_CheckedChanged);
 
                     this.chkStatTentative = new AChkBox();
                     this.chkStatTentative.Owner = this;
                     this.chkStatTentative.Text = Variables.Languages[71];
-                    this.chkStatTentative.Checked = ((AConditions.CAppt)(object)this.condAddEdit).StatusTentative;
+                    this.chkStatTentative.Checked = ((AConditions.CAppt)this.condAddEdit).StatusTentative;
                     this.chkStatTentative.CheckedChanged += new AChkBox.CheckedChangedHandler(this.chkStatTentative_CheckedChanged);
 
                     this.chkStatBusy = new AChkBox();
                     this.chkStatBusy.Owner = this;
                     this.chkStatBusy.Text = Variables.Languages[72];
-                    this.chkStatBusy.Checked = ((AConditions.CAppt)(object)this.condAddEdit).StatusBusy;
+                    this.chkStatBusy.Checked = ((AConditions.CAppt)this.condAddEdit).StatusBusy;
                     this.chkStatBusy.CheckedChanged += new AChkBox.CheckedChangedHandler(this.chkStatBusy_CheckedChanged);
 
                     this.chkStatOOF = new AChkBox();
                     this.chkStatOOF.Owner = this;
                     this.chkStatOOF.Text = Variables.Languages[73];
-                    this.chkStatOOF.Checked = ((AConditions.CAppt)(object)this.condAddEdit).StatusOOF;
+                    this.chkStatOOF.Checked = ((AConditions.CAppt)this.condAddEdit).StatusOOF;
                     this.chkStatOOF.CheckedChanged += new AChkBox.CheckedChangedHandler(this.chkStatOOF_CheckedChanged);
 
                     // Each switch starts visible only if its checkbox is ticked. The
@@ -388,16 +388,16 @@ namespace GProfile
                     // places must change together.
                     this.tglStatFree = new ASwitch();
                     this.tglStatFree.Visible = this.chkStatFree.Checked;
-                    this.tglStatFree.Checked = ((AConditions.CAppt)(object)this.condAddEdit).tStatusFree;
+                    this.tglStatFree.Checked = ((AConditions.CAppt)this.condAddEdit).tStatusFree;
                     this.tglStatTentative = new ASwitch();
                     this.tglStatTentative.Visible = this.chkStatTentative.Checked;
-                    this.tglStatTentative.Checked = ((AConditions.CAppt)(object)this.condAddEdit).tStatusTentative;
+                    this.tglStatTentative.Checked = ((AConditions.CAppt)this.condAddEdit).tStatusTentative;
                     this.tglStatBusy = new ASwitch();
                     this.tglStatBusy.Visible = this.chkStatBusy.Checked;
-                    this.tglStatBusy.Checked = ((AConditions.CAppt)(object)this.condAddEdit).tStatusBusy;
+                    this.tglStatBusy.Checked = ((AConditions.CAppt)this.condAddEdit).tStatusBusy;
                     this.tglStatOOF = new ASwitch();
                     this.tglStatOOF.Visible = this.chkStatOOF.Checked;
-                    this.tglStatOOF.Checked = ((AConditions.CAppt)(object)this.condAddEdit).tStatusOOF;
+                    this.tglStatOOF.Checked = ((AConditions.CAppt)this.condAddEdit).tStatusOOF;
 
                     this.sCondApptStatus.Loaded = true;
                     #endregion Status
@@ -417,39 +417,39 @@ namespace GProfile
                     this.chkSensNormal = new AChkBox();
                     this.chkSensNormal.Owner = this;
                     this.chkSensNormal.Text = Variables.Languages[75];
-                    this.chkSensNormal.Checked = ((AConditions.CAppt)(object)this.condAddEdit).SensNormal;
+                    this.chkSensNormal.Checked = ((AConditions.CAppt)this.condAddEdit).SensNormal;
                     this.chkSensNormal.CheckedChanged += new AChkBox.CheckedChangedHandler(this.chkSensNormal_CheckedChanged);
 
                     this.chkSensPersonal = new AChkBox();
                     this.chkSensPersonal.Owner = this;
                     this.chkSensPersonal.Text = Variables.Languages[76];
-                    this.chkSensPersonal.Checked = ((AConditions.CAppt)(object)this.condAddEdit).SensPersonal;
+                    this.chkSensPersonal.Checked = ((AConditions.CAppt)this.condAddEdit).SensPersonal;
                     this.chkSensPersonal.CheckedChanged += new AChkBox.CheckedChangedHandler(this.chkSensPersonal_CheckedChanged);
 
                     this.chkSensPrivate = new AChkBox();
                     this.chkSensPrivate.Owner = this;
                     this.chkSensPrivate.Text = Variables.Languages[77];
-                    this.chkSensPrivate.Checked = ((AConditions.CAppt)(object)this.condAddEdit).SensPrivate;
+                    this.chkSensPrivate.Checked = ((AConditions.CAppt)this.condAddEdit).SensPrivate;
                     this.chkSensPrivate.CheckedChanged += new AChkBox.CheckedChangedHandler(this.chkSensPrivate_CheckedChanged);
 
                     this.chkSensConfidential = new AChkBox();
                     this.chkSensConfidential.Owner = this;
                     this.chkSensConfidential.Text = Variables.Languages[78];
-                    this.chkSensConfidential.Checked = ((AConditions.CAppt)(object)this.condAddEdit).SensConfidential;
+                    this.chkSensConfidential.Checked = ((AConditions.CAppt)this.condAddEdit).SensConfidential;
                     this.chkSensConfidential.CheckedChanged += new AChkBox.CheckedChangedHandler(this.chkSensConfidential_CheckedChanged);
 
                     this.tglSensNormal = new ASwitch();
                     this.tglSensNormal.Visible = this.chkSensNormal.Checked;
-                    this.tglSensNormal.Checked = ((AConditions.CAppt)(object)this.condAddEdit).tSensNormal;
+                    this.tglSensNormal.Checked = ((AConditions.CAppt)this.condAddEdit).tSensNormal;
                     this.tglSensPersonal = new ASwitch();
                     this.tglSensPersonal.Visible = this.chkSensPersonal.Checked;
-                    this.tglSensPersonal.Checked = ((AConditions.CAppt)(object)this.condAddEdit).tSensPersonal;
+                    this.tglSensPersonal.Checked = ((AConditions.CAppt)this.condAddEdit).tSensPersonal;
                     this.tglSensPrivate = new ASwitch();
                     this.tglSensPrivate.Visible = this.chkSensPrivate.Checked;
-                    this.tglSensPrivate.Checked = ((AConditions.CAppt)(object)this.condAddEdit).tSensPrivate;
+                    this.tglSensPrivate.Checked = ((AConditions.CAppt)this.condAddEdit).tSensPrivate;
                     this.tglSensConfidential = new ASwitch();
                     this.tglSensConfidential.Visible = this.chkSensConfidential.Checked;
-                    this.tglSensConfidential.Checked = ((AConditions.CAppt)(object)this.condAddEdit).tSensConfidential;
+                    this.tglSensConfidential.Checked = ((AConditions.CAppt)this.condAddEdit).tSensConfidential;
 
                     this.sCondApptSens.Loaded = true;
                     #endregion Sensitivity
@@ -489,7 +489,7 @@ namespace GProfile
                     this.nmrStartBefore.Owner = this;
                     this.nmrStartBefore.MinValue = 0;
                     this.nmrStartBefore.MaxValue = 999;
-                    this.nmrStartBefore.Value = ((AConditions.CAppt)(object)this.condAddEdit).StartMinutes;
+                    this.nmrStartBefore.Value = ((AConditions.CAppt)this.condAddEdit).StartMinutes;
                     this.nmrStartBefore.MouseDown += new AControl.MouseDownHandler(this.nmr_MouseDown);
                     this.nmrStartBefore.MouseUp += new AControl.MouseUpHandler(this.nmr_MouseUp);
                     this.nmrStartBefore.GotFocus += new ANumeric.GotFocusHandler(this.txtBox_GotFocus);
@@ -508,7 +508,7 @@ namespace GProfile
                     this.nmrEndAfter.Owner = this;
                     this.nmrEndAfter.MinValue = 0;
                     this.nmrEndAfter.MaxValue = 999;
-                    this.nmrEndAfter.Value = ((AConditions.CAppt)(object)this.condAddEdit).EndMinutes;
+                    this.nmrEndAfter.Value = ((AConditions.CAppt)this.condAddEdit).EndMinutes;
                     this.nmrEndAfter.MouseDown += new AControl.MouseDownHandler(this.nmr_MouseDown);
                     this.nmrEndAfter.MouseUp += new AControl.MouseUpHandler(this.nmr_MouseUp);
                     this.nmrEndAfter.GotFocus += new ANumeric.GotFocusHandler(this.txtBox_GotFocus);

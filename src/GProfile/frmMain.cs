@@ -789,11 +789,11 @@ namespace GProfile
 
             RadioChanging = true;
 
-            if (sender == (object)chkForever)
+            if (sender == chkForever)
             {
                 chkTimeLimited.Checked = !chkForever.Checked;
             }
-            else if (sender == (object)chkTimeLimited)
+            else if (sender == chkTimeLimited)
             {
                 chkForever.Checked = !chkTimeLimited.Checked;
             }

@@ -1419,7 +1419,7 @@ namespace GProfile
 
         foreach (AControl c in thisS.Movable)
         {
-          if (c.Visible && myRect.IntersectsWith(new Rectangle(c.Left, c.Top + AForm.MouseMoveTop, c.Width, c.Height)) && ((object)MouseDownCtrl == (object)c))
+          if (c.Visible && myRect.IntersectsWith(new Rectangle(c.Left, c.Top + AForm.MouseMoveTop, c.Width, c.Height)) && (MouseDownCtrl == c))
           {
             MouseEventArgs ee = new MouseEventArgs(e.Button, 1, e.X, e.Y - AForm.MouseMoveTop, 0);
             c.OnMouseUp(ee, true);
@@ -1427,7 +1427,7 @@ namespace GProfile
             if (c is AOpenItem)
               return; // We don't want to process other items or controls
           }
-          else if ((object)MouseDownCtrl == (object)c)
+          else if (MouseDownCtrl == c)
           {
             if (c is ANumeric)
               ((ANumeric)c).Pressed = false;
@@ -1455,11 +1455,11 @@ namespace GProfile
 
         foreach (AControl c in thisS.Sticky)
         {
-          if (c.Visible && myRect.IntersectsWith(c.Rectangle) && ((object)MouseDownCtrl == (object)c))
+          if (c.Visible && myRect.IntersectsWith(c.Rectangle) && (MouseDownCtrl == c))
           {
             c.OnMouseUp(e, false);
           }
-          else if ((object)MouseDownCtrl == (object)c)
+          else if (MouseDownCtrl == c)
           {
             if (c is ANumeric)
               ((ANumeric)c).Pressed = false;
@@ -1592,7 +1592,7 @@ namespace GProfile
       finally
       {
         if (gfxb != null)
-          ((IDisposable)(gfxb)).Dispose();
+          gfxb.Dispose();
       }
 
       IntPtr hdc = e.Graphics.GetHdc();
@@ -1677,10 +1677,10 @@ namespace GProfile
         int listH = thisS.GetNextMovableY(true) - thisS.MovableRect.Top;
         // The thumb height is its share of the track, view height over list height. For a 214 px
         // view over a 428 px list, the thumb is 107 px.
-        runScr.Height = (int)(((double)thisS.MovableRect.Height / (double)listH) * rScr.Height + 0.5);
+        runScr.Height = (int)(((double)thisS.MovableRect.Height / listH) * rScr.Height + 0.5);
         // The thumb position follows the scrolled fraction: an offset of -214 on a 428 px list
         // moves the thumb half the track down.
-        runScr.Y = (int)(((double)(-AForm.MouseMoveTop) / (double)listH) * rScr.Height + 0.5) + rScr.Top;
+        runScr.Y = (int)(((double)(-AForm.MouseMoveTop) / listH) * rScr.Height + 0.5) + rScr.Top;
 
         bGraphics.FillRectangle(new SolidBrush(Color.LightGray), rScr);
         bGraphics.FillRectangle(new SolidBrush(Color.Gray), runScr);
@@ -1729,8 +1729,8 @@ namespace GProfile
         Rectangle runScr = rScr;
 
         int listH = thisS.GetNextMovableY(true) - thisS.MovableRect.Top;
-        runScr.Height = (int)(((double)thisS.MovableRect.Height / (double)listH) * rScr.Height + 0.5);
-        runScr.Y = (int)(((double)(-AForm.MouseMoveTop) / (double)listH) * rScr.Height + 0.5) + rScr.Top;
+        runScr.Height = (int)(((double)thisS.MovableRect.Height / listH) * rScr.Height + 0.5);
+        runScr.Y = (int)(((double)(-AForm.MouseMoveTop) / listH) * rScr.Height + 0.5) + rScr.Top;
 
         myGfx.FillRectangle(new SolidBrush(Color.LightGray), rScr);
         myGfx.FillRectangle(new SolidBrush(Color.Gray), runScr);
