@@ -23,8 +23,8 @@ namespace GProfile
                 // Cleared first so that, with no selection, the add-number page is not left
                 // pointing at an earlier entry.
                 this.addnumberEditID = null;
-                int num = 0;
-                foreach (AContactItem item in (System.Collections.IList)this.sCallFilter.Movable)
+                int index = 0;
+                foreach (AContactItem item in this.sCallFilter.Movable)
                 {
                     if (item.Selected)
                     {
@@ -37,14 +37,14 @@ namespace GProfile
                         this.addnumberEditID = new AProfile.EContact();
                         this.addnumberEditID.Number = item.Number;
                         this.addnumberEditID.Name = item.FirstLine;
-                        this.addnumberEditID.Index = num;
+                        this.addnumberEditID.Index = index;
                         this.LoadAddNumber();
                         this.SubPageAfterFade = 0;
                         this.PageAfterFade = this.frmM.PageID("pAddNumber");
                         this.DoFadeOut(AFadeDirection.TopToBottom);
                         break;
                     }
-                    num++;
+                    index++;
                 }
             }
             // This check runs whether or not the call-filter branch above matched. The sProgram,
@@ -54,7 +54,7 @@ namespace GProfile
             {
                 int index = 0;
                 this.condID = -1;
-                foreach (AConditionItem item in (System.Collections.IList)this.sConditions.Movable)
+                foreach (AConditionItem item in this.sConditions.Movable)
                 {
                     if (item.Selected)
                     {
@@ -96,7 +96,7 @@ namespace GProfile
                             // language table and the current page stays.
                             if (!this.LoadCondCell())
                             {
-                                MessageBox.Show(Variables.Languages[0x56], "G-Profile");
+                                MessageBox.Show(Variables.Languages[86], "G-Profile");
                             }
                             else
                             {
@@ -127,15 +127,15 @@ namespace GProfile
             }
             else if (this.frmM.CurrentSubpage.Name == "sProgram")
             {
-                int num3 = 0;
-                foreach (ALaunchItem item in (System.Collections.IList)this.sProgram.Movable)
+                int index = 0;
+                foreach (ALaunchItem item in this.sProgram.Movable)
                 {
                     if (item.Selected)
                     {
                         this.launchEditID = new AProfile.EProgram();
                         this.launchEditID.Arguments = item.Arguments;
                         this.launchEditID.Name = item.Path;
-                        this.launchEditID.Index = num3;
+                        this.launchEditID.Index = index;
                         this.sLaunchWindow.Positioned = false;
                         this.sLaunchWindow.Loaded = false;
                         this.LoadLaunchWindow();
@@ -144,20 +144,20 @@ namespace GProfile
                         this.DoFadeOut(AFadeDirection.TopToBottom);
                         break;
                     }
-                    num3++;
+                    index++;
                 }
             }
             else if (this.frmM.CurrentSubpage.Name == "sClose")
             {
-                int num4 = 0;
-                foreach (ACloseItem item2 in (System.Collections.IList)this.sClose.Movable)
+                int index = 0;
+                foreach (ACloseItem item in this.sClose.Movable)
                 {
-                    if (item2.Selected)
+                    if (item.Selected)
                     {
                         this.closeEditID = new AProfile.EClose();
-                        this.closeEditID.IsWindowName = item2.IsWindowName;
-                        this.closeEditID.Name = item2.FirstLine;
-                        this.closeEditID.Index = num4;
+                        this.closeEditID.IsWindowName = item.IsWindowName;
+                        this.closeEditID.Name = item.FirstLine;
+                        this.closeEditID.Index = index;
                         this.sCloseWindow.Positioned = false;
                         this.sCloseWindow.Loaded = false;
                         this.LoadCloseWindow();
@@ -166,23 +166,23 @@ namespace GProfile
                         this.DoFadeOut(AFadeDirection.TopToBottom);
                         break;
                     }
-                    num4++;
+                    index++;
                 }
             }
             else if (this.frmM.CurrentPage.Name == "pCondProgram")
             {
-                int num5 = 0;
-                foreach (ACloseItem item3 in (System.Collections.IList)this.sCondProgram.Movable)
+                int index = 0;
+                foreach (ACloseItem item in this.sCondProgram.Movable)
                 {
-                    if (item3.Selected)
+                    if (item.Selected)
                     {
                         this.closeEditID = new AProfile.EClose();
-                        this.closeEditID.IsWindowName = item3.IsWindowName;
-                        this.closeEditID.Name = item3.FirstLine;
-                        this.closeEditID.Index = num5;
+                        this.closeEditID.IsWindowName = item.IsWindowName;
+                        this.closeEditID.Name = item.FirstLine;
+                        this.closeEditID.Index = index;
                         // Only the program-condition editor carries the foreground flag. Plain
                         // close entries leave it at its default.
-                        this.closeEditID.MustBeForeground = item3.MustBeForeground;
+                        this.closeEditID.MustBeForeground = item.MustBeForeground;
                         this.sCondProgramWindow.Loaded = false;
                         this.sCondProgramWindow.Positioned = false;
                         this.LoadCondProgramWindow();
@@ -191,7 +191,7 @@ namespace GProfile
                         this.DoFadeOut(AFadeDirection.TopToBottom);
                         break;
                     }
-                    num5++;
+                    index++;
                 }
             }
         }
@@ -260,7 +260,7 @@ namespace GProfile
                 // repainted.
                 if (this.txtCurCell.Text.Trim().Length > 0)
                 {
-                    foreach (AControl control in (System.Collections.IList)this.sCondCell.Movable)
+                    foreach (AControl control in this.sCondCell.Movable)
                     {
                         if (control is ACellIDItem)
                         {
@@ -274,17 +274,17 @@ namespace GProfile
                             }
                         }
                     }
-                    ACellIDItem item2 = new ACellIDItem();
-                    item2.Owner = this;
+                    ACellIDItem newItem = new ACellIDItem();
+                    newItem.Owner = this;
                     // The new row's top is the list top plus (Count - 1) * 30 unscaled units,
                     // taken before the Add, so the row lands directly under the existing cell rows
                     // only when Movable holds exactly one control that is not an ACellIDItem. For
                     // example, with MovableRect.Top 120, Ratio 2 and Count 3, the top is 60 + 60 =
                     // 120.
-                    item2.Rectangle = new Rectangle(this.sCondCell.MovableRect.Left / AScale.Ratio, (this.sCondCell.MovableRect.Top / AScale.Ratio) + ((this.sCondCell.Movable.Count - 1) * 30), this.sCondCell.MovableRect.Width / AScale.Ratio, 30);
-                    item2.FirstLine = this.txtCurCell.Text.Trim();
-                    item2.MouseUp += new ACtrls.AControl.MouseUpHandler(this.ACellIDItem_MouseUp);
-                    this.sCondCell.Movable.Add(item2);
+                    newItem.Rectangle = new Rectangle(this.sCondCell.MovableRect.Left / AScale.Ratio, (this.sCondCell.MovableRect.Top / AScale.Ratio) + ((this.sCondCell.Movable.Count - 1) * 30), this.sCondCell.MovableRect.Width / AScale.Ratio, 30);
+                    newItem.FirstLine = this.txtCurCell.Text.Trim();
+                    newItem.MouseUp += new ACtrls.AControl.MouseUpHandler(this.ACellIDItem_MouseUp);
+                    this.sCondCell.Movable.Add(newItem);
                 }
                 this.Invalidate(this.sCondCell.MovableRect);
             }
@@ -302,16 +302,16 @@ namespace GProfile
             {
                 return;
             }
-            int num = 0;
-            foreach (AControl control in (System.Collections.IList)this.sCondCell.Movable)
+            int row = 0;
+            foreach (AControl control in this.sCondCell.Movable)
             {
                 if (control is ACellIDItem)
                 {
                     // Rows are repacked in 30-unit steps, counting only ACellIDItem controls, so
                     // the first cell row sits at the list top and the gap left by the removed row
                     // closes.
-                    control.Rectangle = new Rectangle(this.sCondCell.MovableRect.Left / AScale.Ratio, (this.sCondCell.MovableRect.Top / AScale.Ratio) + (num * 30), this.sCondCell.MovableRect.Width / AScale.Ratio, 30);
-                    num++;
+                    control.Rectangle = new Rectangle(this.sCondCell.MovableRect.Left / AScale.Ratio, (this.sCondCell.MovableRect.Top / AScale.Ratio) + (row * 30), this.sCondCell.MovableRect.Width / AScale.Ratio, 30);
+                    row++;
                 }
             }
             // The shared vertical drag offset is zeroed after the list shrinks, before the
@@ -367,15 +367,15 @@ namespace GProfile
         /// </summary>
         private void SetCondition(AConditions c)
         {
-            int num = 0;
-            foreach (AConditionItem item in (System.Collections.IList)this.sConditions.Movable)
+            int index = 0;
+            foreach (AConditionItem item in this.sConditions.Movable)
             {
-                if (num == this.condID)
+                if (index == this.condID)
                 {
                     item.Condition = c;
                     return;
                 }
-                num++;
+                index++;
             }
         }
 
@@ -386,7 +386,7 @@ namespace GProfile
         /// </summary>
         private void SendSvc(string Cmd, int Port, bool ThrowError)
         {
-            bool flag = false;
+            bool sent = false;
             Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             try
             {
@@ -395,16 +395,16 @@ namespace GProfile
                 // command stops.
                 byte[] bytes = Encoding.UTF8.GetBytes(Cmd + "\n");
                 socket.Send(bytes, bytes.Length, SocketFlags.None);
-                // The flag is set only after Send returns, so a connect failure and a send failure
+                // sent is set only after Send returns, so a connect failure and a send failure
                 // are treated alike.
-                flag = true;
+                sent = true;
             }
             catch
             {
-                flag = false;
+                sent = false;
             }
             socket.Close();
-            if (!flag && ThrowError)
+            if (!sent && ThrowError)
             {
                 MessageBox.Show("Can't reach G-Profile service!", "G-Profile");
             }

@@ -48,33 +48,33 @@ namespace GProfile
             {
                 sCondApptStatus.Sticky.Clear();
                 sCondApptStatus.Movable.Clear();
-                // The scrolling area starts at 0x20 below the title label and stops above the
-                // 40-high button bar. That gives a height of full height minus 0x48.
-                sCondApptStatus.MovableRect = new Rectangle(0, 0x20, AScale.FullWidth(), AScale.FullHeight() - 0x48);
+                // The scrolling area starts at 32 below the title label and stops above the
+                // 40-high button bar. That gives a height of full height minus 72.
+                sCondApptStatus.MovableRect = new Rectangle(0, 32, AScale.FullWidth(), AScale.FullHeight() - 72);
                 sCondApptStatus.Sticky.Add(this.btnLeft);
                 sCondApptStatus.Sticky.Add(this.btnCancel);
                 sCondApptStatus.Sticky.Add(this.btnOK);
                 sCondApptStatus.Sticky.Add(this.btnRight);
                 sCondApptStatus.Sticky.Add(this.btnCommonSpacer);
-                this.lblCondApptStatus.Rectangle = new Rectangle(7, 7, AScale.FullWidth() - 14, 0x19);
+                this.lblCondApptStatus.Rectangle = new Rectangle(7, 7, AScale.FullWidth() - 14, 25);
                 sCondApptStatus.Sticky.Add(this.lblCondApptStatus);
                 // Each row is a check box and a toggle placed at the same next free Y. Both
                 // positions are read before either control is added to Movable, so they share one
                 // row.
-                this.chkStatFree.Rectangle = new Rectangle(14, (sCondApptStatus.GetNextMovableY() / AScale.Ratio) - 2, (2 * AScale.FullWidth()) / 3 - 5, 0x2c);
-                this.tglStatFree.Rectangle = new Rectangle(AScale.FullWidth() - 0x37, (sCondApptStatus.GetNextMovableY() / AScale.Ratio) - 2, 0x2d, 0x2c);
+                this.chkStatFree.Rectangle = new Rectangle(14, (sCondApptStatus.GetNextMovableY() / AScale.Ratio) - 2, (2 * AScale.FullWidth()) / 3 - 5, 44);
+                this.tglStatFree.Rectangle = new Rectangle(AScale.FullWidth() - 55, (sCondApptStatus.GetNextMovableY() / AScale.Ratio) - 2, 45, 44);
                 sCondApptStatus.Movable.Add(this.chkStatFree);
                 sCondApptStatus.Movable.Add(this.tglStatFree);
-                this.chkStatTentative.Rectangle = new Rectangle(14, (sCondApptStatus.GetNextMovableY() / AScale.Ratio) - 2, (2 * AScale.FullWidth()) / 3 - 5, 0x2c);
-                this.tglStatTentative.Rectangle = new Rectangle(AScale.FullWidth() - 0x37, (sCondApptStatus.GetNextMovableY() / AScale.Ratio) - 2, 0x2d, 0x2c);
+                this.chkStatTentative.Rectangle = new Rectangle(14, (sCondApptStatus.GetNextMovableY() / AScale.Ratio) - 2, (2 * AScale.FullWidth()) / 3 - 5, 44);
+                this.tglStatTentative.Rectangle = new Rectangle(AScale.FullWidth() - 55, (sCondApptStatus.GetNextMovableY() / AScale.Ratio) - 2, 45, 44);
                 sCondApptStatus.Movable.Add(this.chkStatTentative);
                 sCondApptStatus.Movable.Add(this.tglStatTentative);
-                this.chkStatBusy.Rectangle = new Rectangle(14, (sCondApptStatus.GetNextMovableY() / AScale.Ratio) - 2, (2 * AScale.FullWidth()) / 3 - 5, 0x2c);
-                this.tglStatBusy.Rectangle = new Rectangle(AScale.FullWidth() - 0x37, (sCondApptStatus.GetNextMovableY() / AScale.Ratio) - 2, 0x2d, 0x2c);
+                this.chkStatBusy.Rectangle = new Rectangle(14, (sCondApptStatus.GetNextMovableY() / AScale.Ratio) - 2, (2 * AScale.FullWidth()) / 3 - 5, 44);
+                this.tglStatBusy.Rectangle = new Rectangle(AScale.FullWidth() - 55, (sCondApptStatus.GetNextMovableY() / AScale.Ratio) - 2, 45, 44);
                 sCondApptStatus.Movable.Add(this.chkStatBusy);
                 sCondApptStatus.Movable.Add(this.tglStatBusy);
-                this.chkStatOOF.Rectangle = new Rectangle(14, (sCondApptStatus.GetNextMovableY() / AScale.Ratio) - 2, (2 * AScale.FullWidth()) / 3 - 5, 0x2c);
-                this.tglStatOOF.Rectangle = new Rectangle(AScale.FullWidth() - 0x37, (sCondApptStatus.GetNextMovableY() / AScale.Ratio) - 2, 0x2d, 0x2c);
+                this.chkStatOOF.Rectangle = new Rectangle(14, (sCondApptStatus.GetNextMovableY() / AScale.Ratio) - 2, (2 * AScale.FullWidth()) / 3 - 5, 44);
+                this.tglStatOOF.Rectangle = new Rectangle(AScale.FullWidth() - 55, (sCondApptStatus.GetNextMovableY() / AScale.Ratio) - 2, 45, 44);
                 sCondApptStatus.Movable.Add(this.chkStatOOF);
                 sCondApptStatus.Movable.Add(this.tglStatOOF);
                 // The page indicator is added last, after all rows are in place.
@@ -85,28 +85,28 @@ namespace GProfile
             {
                 sCondApptSens.Sticky.Clear();
                 sCondApptSens.Movable.Clear();
-                sCondApptSens.MovableRect = new Rectangle(0, 0x20, AScale.FullWidth(), AScale.FullHeight() - 0x48);
+                sCondApptSens.MovableRect = new Rectangle(0, 32, AScale.FullWidth(), AScale.FullHeight() - 72);
                 sCondApptSens.Sticky.Add(this.btnLeft);
                 sCondApptSens.Sticky.Add(this.btnCancel);
                 sCondApptSens.Sticky.Add(this.btnOK);
                 sCondApptSens.Sticky.Add(this.btnRight);
                 sCondApptSens.Sticky.Add(this.btnCommonSpacer);
-                this.lblCondApptSens.Rectangle = new Rectangle(7, 7, AScale.FullWidth() - 14, 0x19);
+                this.lblCondApptSens.Rectangle = new Rectangle(7, 7, AScale.FullWidth() - 14, 25);
                 sCondApptSens.Sticky.Add(this.lblCondApptSens);
-                this.chkSensNormal.Rectangle = new Rectangle(14, (sCondApptSens.GetNextMovableY() / AScale.Ratio) - 2, (2 * AScale.FullWidth()) / 3 - 5, 0x2c);
-                this.tglSensNormal.Rectangle = new Rectangle(AScale.FullWidth() - 0x37, (sCondApptSens.GetNextMovableY() / AScale.Ratio) - 2, 0x2d, 0x2c);
+                this.chkSensNormal.Rectangle = new Rectangle(14, (sCondApptSens.GetNextMovableY() / AScale.Ratio) - 2, (2 * AScale.FullWidth()) / 3 - 5, 44);
+                this.tglSensNormal.Rectangle = new Rectangle(AScale.FullWidth() - 55, (sCondApptSens.GetNextMovableY() / AScale.Ratio) - 2, 45, 44);
                 sCondApptSens.Movable.Add(this.chkSensNormal);
                 sCondApptSens.Movable.Add(this.tglSensNormal);
-                this.chkSensPersonal.Rectangle = new Rectangle(14, (sCondApptSens.GetNextMovableY() / AScale.Ratio) - 2, (2 * AScale.FullWidth()) / 3 - 5, 0x2c);
-                this.tglSensPersonal.Rectangle = new Rectangle(AScale.FullWidth() - 0x37, (sCondApptSens.GetNextMovableY() / AScale.Ratio) - 2, 0x2d, 0x2c);
+                this.chkSensPersonal.Rectangle = new Rectangle(14, (sCondApptSens.GetNextMovableY() / AScale.Ratio) - 2, (2 * AScale.FullWidth()) / 3 - 5, 44);
+                this.tglSensPersonal.Rectangle = new Rectangle(AScale.FullWidth() - 55, (sCondApptSens.GetNextMovableY() / AScale.Ratio) - 2, 45, 44);
                 sCondApptSens.Movable.Add(this.chkSensPersonal);
                 sCondApptSens.Movable.Add(this.tglSensPersonal);
-                this.chkSensPrivate.Rectangle = new Rectangle(14, (sCondApptSens.GetNextMovableY() / AScale.Ratio) - 2, (2 * AScale.FullWidth()) / 3 - 5, 0x2c);
-                this.tglSensPrivate.Rectangle = new Rectangle(AScale.FullWidth() - 0x37, (sCondApptSens.GetNextMovableY() / AScale.Ratio) - 2, 0x2d, 0x2c);
+                this.chkSensPrivate.Rectangle = new Rectangle(14, (sCondApptSens.GetNextMovableY() / AScale.Ratio) - 2, (2 * AScale.FullWidth()) / 3 - 5, 44);
+                this.tglSensPrivate.Rectangle = new Rectangle(AScale.FullWidth() - 55, (sCondApptSens.GetNextMovableY() / AScale.Ratio) - 2, 45, 44);
                 sCondApptSens.Movable.Add(this.chkSensPrivate);
                 sCondApptSens.Movable.Add(this.tglSensPrivate);
-                this.chkSensConfidential.Rectangle = new Rectangle(14, (sCondApptSens.GetNextMovableY() / AScale.Ratio) - 2, (2 * AScale.FullWidth()) / 3 - 5, 0x2c);
-                this.tglSensConfidential.Rectangle = new Rectangle(AScale.FullWidth() - 0x37, (sCondApptSens.GetNextMovableY() / AScale.Ratio) - 2, 0x2d, 0x2c);
+                this.chkSensConfidential.Rectangle = new Rectangle(14, (sCondApptSens.GetNextMovableY() / AScale.Ratio) - 2, (2 * AScale.FullWidth()) / 3 - 5, 44);
+                this.tglSensConfidential.Rectangle = new Rectangle(AScale.FullWidth() - 55, (sCondApptSens.GetNextMovableY() / AScale.Ratio) - 2, 45, 44);
                 sCondApptSens.Movable.Add(this.chkSensConfidential);
                 sCondApptSens.Movable.Add(this.tglSensConfidential);
                 sCondApptSens.Sticky.Add(this.pgsPages);
@@ -116,13 +116,13 @@ namespace GProfile
             {
                 sCondApptCat.Sticky.Clear();
                 sCondApptCat.Movable.Clear();
-                sCondApptCat.MovableRect = new Rectangle(0, 0x20, AScale.FullWidth(), AScale.FullHeight() - 0x48);
+                sCondApptCat.MovableRect = new Rectangle(0, 32, AScale.FullWidth(), AScale.FullHeight() - 72);
                 sCondApptCat.Sticky.Add(this.btnLeft);
                 sCondApptCat.Sticky.Add(this.btnCancel);
                 sCondApptCat.Sticky.Add(this.btnOK);
                 sCondApptCat.Sticky.Add(this.btnRight);
                 sCondApptCat.Sticky.Add(this.btnCommonSpacer);
-                this.lblCondApptCat.Rectangle = new Rectangle(7, 7, AScale.FullWidth() - 14, 0x19);
+                this.lblCondApptCat.Rectangle = new Rectangle(7, 7, AScale.FullWidth() - 14, 25);
                 sCondApptCat.Sticky.Add(this.lblCondApptCat);
                 // Categories are gathered from the calendar each time this page is first
                 // positioned. Only appointments with a non-empty Categories field are read.
@@ -138,27 +138,27 @@ namespace GProfile
                         // Categories is a comma-separated list. Entries are trimmed, blanks are
                         // dropped, and each name is kept once, in first-seen order. For example,
                         // "Work, Home" then "Home,Travel" gives Work, Home, Travel.
-                        string[] strArray = appointment.Categories.Split(new char[] { ',' });
+                        string[] names = appointment.Categories.Split(new char[] { ',' });
                         if (categories.Count > 0)
                         {
                             // New names are gathered apart from the list and appended afterwards.
                             // This keeps the list being searched unchanged while it is being
                             // searched.
                             ArrayList newCategories = new ArrayList();
-                            for (int i = 0; i < strArray.Length; i++)
+                            for (int i = 0; i < names.Length; i++)
                             {
-                                bool flag = false;
+                                bool exists = false;
                                 foreach (string known in categories)
                                 {
-                                    if ((strArray[i].Trim().Length > 0) && (known == strArray[i].Trim()))
+                                    if ((names[i].Trim().Length > 0) && (known == names[i].Trim()))
                                     {
-                                        flag = true;
+                                        exists = true;
                                         break;
                                     }
                                 }
-                                if (!flag && (strArray[i].Trim().Length > 0))
+                                if (!exists && (names[i].Trim().Length > 0))
                                 {
-                                    newCategories.Add(strArray[i].Trim());
+                                    newCategories.Add(names[i].Trim());
                                 }
                             }
                             if (newCategories.Count > 0)
@@ -172,34 +172,34 @@ namespace GProfile
                         }
                         else
                         {
-                            for (int j = 0; j < strArray.Length; j++)
+                            for (int j = 0; j < names.Length; j++)
                             {
-                                if (strArray[j].Trim().Length > 0)
+                                if (names[j].Trim().Length > 0)
                                 {
-                                    categories.Add(strArray[j].Trim());
+                                    categories.Add(names[j].Trim());
                                 }
                             }
                         }
                     }
                 }
-                ((PimItemCollection)appointments).Dispose();
+                appointments.Dispose();
                 session.Dispose();
                 // With no categories at all, a single message label takes the place of the rows.
                 if (categories.Count < 1)
                 {
-                    ALabel Ocon = new ALabel();
-                    Ocon.Owner = this;
-                    Ocon.AutoSize = true;
-                    Ocon.Font = smlFont;
-                    Ocon.Rectangle = new Rectangle(7, (sCondApptCat.GetNextMovableY() / AScale.Ratio) + 5, AScale.FullWidth() - 14, 50);
-                    Ocon.Text = Variables.Languages[80].ToString();
-                    sCondApptCat.Movable.Add(Ocon);
+                    ALabel lblNoCategories = new ALabel();
+                    lblNoCategories.Owner = this;
+                    lblNoCategories.AutoSize = true;
+                    lblNoCategories.Font = smlFont;
+                    lblNoCategories.Rectangle = new Rectangle(7, (sCondApptCat.GetNextMovableY() / AScale.Ratio) + 5, AScale.FullWidth() - 14, 50);
+                    lblNoCategories.Text = Variables.Languages[80];
+                    sCondApptCat.Movable.Add(lblNoCategories);
                 }
                 else
                 {
                     // One row is built per calendar category. The check box is ticked when the
                     // condition being edited already names that category, and the switch carries
-                    // that category's Enabled flag.
+                    // that category's Enabled exists.
                     foreach (string str in categories)
                     {
                         bool known = false;
@@ -215,21 +215,20 @@ namespace GProfile
                         }
                         AChkBox box = new AChkBox();
                         box.Owner = this;
-                        box.Rectangle = new Rectangle(14, (sCondApptCat.GetNextMovableY() / AScale.Ratio) - 2, (2 * AScale.FullWidth()) / 3 - 5, 0x2c);
+                        box.Rectangle = new Rectangle(14, (sCondApptCat.GetNextMovableY() / AScale.Ratio) - 2, (2 * AScale.FullWidth()) / 3 - 5, 44);
                         box.Text = str;
                         box.Checked = known;
                         box.CheckedChanged += new AChkBox.CheckedChangedHandler(this.chkCategory_CheckedChanged);
-                        ASwitch switch2 = new ASwitch();
+                        ASwitch tgl = new ASwitch();
                         // The switch is named after the category text. chkCategory_CheckedChanged
                         // finds it by that name, which relies on the category names being unique.
-                        switch2.Name = str;
-                        switch2.Rectangle = new Rectangle(AScale.FullWidth() - 0x37, (sCondApptCat.GetNextMovableY() / AScale.Ratio) - 2, 0x2d, 0x2c);
-                        ASwitch Obj = switch2;
+                        tgl.Name = str;
+                        tgl.Rectangle = new Rectangle(AScale.FullWidth() - 55, (sCondApptCat.GetNextMovableY() / AScale.Ratio) - 2, 45, 44);
                         // A switch is shown only while its check box is ticked.
-                        Obj.Visible = box.Checked;
-                        Obj.Checked = enabled;
+                        tgl.Visible = box.Checked;
+                        tgl.Checked = enabled;
                         sCondApptCat.Movable.Add(box);
-                        sCondApptCat.Movable.Add(Obj);
+                        sCondApptCat.Movable.Add(tgl);
                     }
                 }
                 sCondApptCat.Sticky.Add(this.pgsPages);
@@ -247,15 +246,15 @@ namespace GProfile
                 sCondApptTimes.Sticky.Add(this.btnOK);
                 sCondApptTimes.Sticky.Add(this.btnRight);
                 sCondApptTimes.Sticky.Add(this.btnCommonSpacer);
-                this.lblStartBefore.Rectangle = new Rectangle(7, 7, AScale.FullWidth() - 14, 0x19);
+                this.lblStartBefore.Rectangle = new Rectangle(7, 7, AScale.FullWidth() - 14, 25);
                 sCondApptTimes.Movable.Add(this.lblStartBefore);
-                // The 0x7e-wide field is centred: half the width minus 0x3f.
-                this.nmrStartBefore.Rectangle = new Rectangle((AScale.FullWidth() / 2) - 0x3f, sCondApptTimes.GetNextMovableY() / AScale.Ratio, 0x7e, 40);
+                // The 126-wide field is centred: half the width minus 63.
+                this.nmrStartBefore.Rectangle = new Rectangle((AScale.FullWidth() / 2) - 63, sCondApptTimes.GetNextMovableY() / AScale.Ratio, 126, 40);
                 sCondApptTimes.Movable.Add(this.nmrStartBefore);
                 // The extra 15 separates the two label-and-field groups.
-                this.lblEndAfter.Rectangle = new Rectangle(7, (sCondApptTimes.GetNextMovableY() / AScale.Ratio) + 15, AScale.FullWidth() - 14, 0x19);
+                this.lblEndAfter.Rectangle = new Rectangle(7, (sCondApptTimes.GetNextMovableY() / AScale.Ratio) + 15, AScale.FullWidth() - 14, 25);
                 sCondApptTimes.Movable.Add(this.lblEndAfter);
-                this.nmrEndAfter.Rectangle = new Rectangle((AScale.FullWidth() / 2) - 0x3f, sCondApptTimes.GetNextMovableY() / AScale.Ratio, 0x7e, 40);
+                this.nmrEndAfter.Rectangle = new Rectangle((AScale.FullWidth() / 2) - 63, sCondApptTimes.GetNextMovableY() / AScale.Ratio, 126, 40);
                 sCondApptTimes.Movable.Add(this.nmrEndAfter);
                 sCondApptTimes.Sticky.Add(this.pgsPages);
                 sCondApptTimes.Positioned = true;
@@ -321,7 +320,7 @@ namespace GProfile
                 this.lblCondCell.Owner = this;
                 this.lblCondCell.AutoSize = true;
                 this.lblCondCell.Font = this.stdFont;
-                this.lblCondCell.Text = Variables.Languages[0x55].ToString();
+                this.lblCondCell.Text = Variables.Languages[85];
                 this.txtCurCell = new ACellAdd();
                 this.txtCurCell.Owner = this;
                 // This shows the cell ID that was just read, and tapping it goes to
@@ -332,7 +331,7 @@ namespace GProfile
                 this.lblCondCellList.Owner = this;
                 this.lblCondCellList.AutoSize = true;
                 this.lblCondCellList.Font = this.stdFont;
-                this.lblCondCellList.Text = Variables.Languages[0x85].ToString();
+                this.lblCondCellList.Text = Variables.Languages[133];
                 this.filCellRect = new AFillRect();
                 this.filCellRect.Owner = this;
                 this.filCellRect.Disabled = true;
@@ -343,14 +342,14 @@ namespace GProfile
                 this.sCondCell.MovableRect = new Rectangle((AScale.FullWidth() / 2) - 100, 100, 200, AScale.FullHeight() - 150);
                 foreach (string str in ((AConditions.CCellID)this.condAddEdit).CellIDs)
                 {
-                    ACellIDItem OCellItem = new ACellIDItem();
-                    OCellItem.Owner = this;
+                    ACellIDItem cellItem = new ACellIDItem();
+                    cellItem.Owner = this;
                     // Count - 1 skips the fill rectangle, so the first item lands at the area's
                     // top and each later one 30 lower.
-                    OCellItem.Rectangle = new Rectangle(this.sCondCell.MovableRect.Left / AScale.Ratio, (this.sCondCell.MovableRect.Top / AScale.Ratio) + ((this.sCondCell.Movable.Count - 1) * 30), this.sCondCell.MovableRect.Width / AScale.Ratio, 30);
-                    OCellItem.FirstLine = str;
-                    OCellItem.MouseUp += new AControl.MouseUpHandler(this.ACellIDItem_MouseUp);
-                    this.sCondCell.Movable.Add(OCellItem);
+                    cellItem.Rectangle = new Rectangle(this.sCondCell.MovableRect.Left / AScale.Ratio, (this.sCondCell.MovableRect.Top / AScale.Ratio) + ((this.sCondCell.Movable.Count - 1) * 30), this.sCondCell.MovableRect.Width / AScale.Ratio, 30);
+                    cellItem.FirstLine = str;
+                    cellItem.MouseUp += new AControl.MouseUpHandler(this.ACellIDItem_MouseUp);
+                    this.sCondCell.Movable.Add(cellItem);
                 }
                 this.sCondCell.Loaded = true;
             }
@@ -374,27 +373,27 @@ namespace GProfile
                     this.btnCommonSpacer.Visible = true;
                 }
                 this.sCondCell.Sticky.Clear();
-                // This area differs from the one set at load, 0x69 against 100 at the top. The
+                // This area differs from the one set at load, 105 against 100 at the top. The
                 // item rows are placed again below to match it.
-                this.sCondCell.MovableRect = new Rectangle((AScale.FullWidth() / 2) - 100, 0x69, 200, AScale.FullHeight() - 0x9b);
+                this.sCondCell.MovableRect = new Rectangle((AScale.FullWidth() / 2) - 100, 105, 200, AScale.FullHeight() - 155);
                 this.sCondCell.Sticky.Add(this.btnCancelBig);
                 this.sCondCell.Sticky.Add(this.btnOKBig);
                 this.sCondCell.Sticky.Add(this.btnCommonSpacer);
-                this.lblCondCell.Rectangle = new Rectangle(7, 7, AScale.FullWidth() - 14, 0x19);
+                this.lblCondCell.Rectangle = new Rectangle(7, 7, AScale.FullWidth() - 14, 25);
                 this.sCondCell.Sticky.Add(this.lblCondCell);
-                this.txtCurCell.Rectangle = new Rectangle(0x18, 0x20, 0x9e, 30);
+                this.txtCurCell.Rectangle = new Rectangle(24, 32, 158, 30);
                 this.sCondCell.Sticky.Add(this.txtCurCell);
-                this.lblCondCellList.Rectangle = new Rectangle(7, 0x4b, AScale.FullWidth() - 14, 0x19);
+                this.lblCondCellList.Rectangle = new Rectangle(7, 75, AScale.FullWidth() - 14, 25);
                 this.sCondCell.Sticky.Add(this.lblCondCellList);
                 this.filCellRect.Rectangle = new Rectangle(this.sCondCell.MovableRect.Left / AScale.Ratio, (this.sCondCell.MovableRect.Top / AScale.Ratio) + 5, this.sCondCell.MovableRect.Width / AScale.Ratio, (this.sCondCell.MovableRect.Height / AScale.Ratio) - 10);
                 // Only the cell items are counted, so the fill rectangle does not shift the rows.
-                int num2 = 0;
+                int row = 0;
                 foreach (AControl control in this.sCondCell.Movable)
                 {
                     if (control is ACellIDItem)
                     {
-                        control.Rectangle = new Rectangle(this.sCondCell.MovableRect.Left / AScale.Ratio, (this.sCondCell.MovableRect.Top / AScale.Ratio) + (num2 * 30), this.sCondCell.MovableRect.Width / AScale.Ratio, 30);
-                        num2++;
+                        control.Rectangle = new Rectangle(this.sCondCell.MovableRect.Left / AScale.Ratio, (this.sCondCell.MovableRect.Top / AScale.Ratio) + (row * 30), this.sCondCell.MovableRect.Width / AScale.Ratio, 30);
+                        row++;
                     }
                 }
             }
@@ -429,7 +428,7 @@ namespace GProfile
                 this.lblCondProgram.Owner = this;
                 this.lblCondProgram.AutoSize = true;
                 this.lblCondProgram.Font = this.stdFont;
-                this.lblCondProgram.Text = Variables.Languages[0x37].ToString();
+                this.lblCondProgram.Text = Variables.Languages[55];
                 this.sCondProgram.Movable.Clear();
                 // Each stored program or window name becomes a row. The second line tells a window
                 // name from a program name.
@@ -441,13 +440,13 @@ namespace GProfile
                     if (program.IsWindowName)
                     {
                         item.FirstLine = program.Name;
-                        item.SecondLine = Variables.Languages[0x24].ToString();
+                        item.SecondLine = Variables.Languages[36];
                         item.IsWindowName = true;
                     }
                     else
                     {
                         item.FirstLine = program.Name;
-                        item.SecondLine = Variables.Languages[0x25].ToString();
+                        item.SecondLine = Variables.Languages[37];
                         item.IsWindowName = false;
                     }
                     // Entries with a null or empty name get no row.
@@ -479,30 +478,30 @@ namespace GProfile
                     this.btnCommonSpacer.Visible = true;
                 }
                 this.sCondProgram.Sticky.Clear();
-                // The list stops above both the add/edit/remove row and the button bar, 0x84 in
+                // The list stops above both the add/edit/remove row and the button bar, 132 in
                 // all.
-                this.sCondProgram.MovableRect = new Rectangle(0, 0x20, AScale.FullWidth(), AScale.FullHeight() - 0x84);
+                this.sCondProgram.MovableRect = new Rectangle(0, 32, AScale.FullWidth(), AScale.FullHeight() - 132);
                 this.sCondProgram.Sticky.Add(this.btnCancelBig);
                 this.sCondProgram.Sticky.Add(this.btnOKBig);
                 this.sCondProgram.Sticky.Add(this.btnCommonSpacer);
-                this.lblCondProgram.Rectangle = new Rectangle(7, 7, (AScale.FullWidth() / 2) - 7, 0x19);
+                this.lblCondProgram.Rectangle = new Rectangle(7, 7, (AScale.FullWidth() / 2) - 7, 25);
                 this.sCondProgram.Sticky.Add(this.lblCondProgram);
-                // Three 0x38-wide buttons are centred as a group around the middle of the screen,
+                // Three 56-wide buttons are centred as a group around the middle of the screen,
                 // 100 above the bottom.
-                this.btnAdd.Rectangle = new Rectangle(((AScale.FullWidth() / 2) - 28) - 0x38, AScale.FullHeight() - 100, 0x38, 40);
-                this.btnEdit.Rectangle = new Rectangle((AScale.FullWidth() / 2) - 28, AScale.FullHeight() - 100, 0x38, 40);
-                this.btnRemove.Rectangle = new Rectangle((AScale.FullWidth() / 2) + 28, AScale.FullHeight() - 100, 0x38, 40);
+                this.btnAdd.Rectangle = new Rectangle(((AScale.FullWidth() / 2) - 28) - 56, AScale.FullHeight() - 100, 56, 40);
+                this.btnEdit.Rectangle = new Rectangle((AScale.FullWidth() / 2) - 28, AScale.FullHeight() - 100, 56, 40);
+                this.btnRemove.Rectangle = new Rectangle((AScale.FullWidth() / 2) + 28, AScale.FullHeight() - 100, 56, 40);
                 this.sCondProgram.Sticky.Add(this.btnAdd);
                 this.sCondProgram.Sticky.Add(this.btnEdit);
                 this.sCondProgram.Sticky.Add(this.btnRemove);
-                int num2 = 0;
+                int row = 0;
                 // Every Movable control here is cast to ACloseItem, so only close items may be
                 // added to this list.
                 foreach (ACloseItem item in this.sCondProgram.Movable)
                 {
-                    // Rows are 0x23 high and stacked from the top of the scrolling area.
-                    item.Rectangle = new Rectangle(0, (this.sCondProgram.MovableRect.Top / AScale.Ratio) + (num2 * 0x23), AScale.FullWidth(), 0x23);
-                    num2++;
+                    // Rows are 35 high and stacked from the top of the scrolling area.
+                    item.Rectangle = new Rectangle(0, (this.sCondProgram.MovableRect.Top / AScale.Ratio) + (row * 35), AScale.FullWidth(), 35);
+                    row++;
                 }
                 this.sCondProgram.Positioned = true;
             }
@@ -563,18 +562,18 @@ namespace GProfile
                 this.sBrowseWindow.Sticky.Add(this.btnCommonSpacer);
                 foreach (AWindowIconText text in AListWindows.GetWindows())
                 {
-                    AWindowName Owindow = new AWindowName();
-                    Owindow.Owner = this;
-                    Owindow.Width = AScale.FullWidth();
-                    Owindow.FirstLine = text.Name;
+                    AWindowName window = new AWindowName();
+                    window.Owner = this;
+                    window.Width = AScale.FullWidth();
+                    window.FirstLine = text.Name;
                     // A window without an icon keeps the control's default icon.
                     if (text.Icon != null)
                     {
-                        Owindow.Icon = text.Icon;
+                        window.Icon = text.Icon;
                     }
-                    Owindow.Rectangle = new Rectangle(0, this.sBrowseWindow.GetNextMovableY() / AScale.Ratio, AScale.FullWidth(), 0x23);
-                    Owindow.MouseUp += new AControl.MouseUpHandler(this.wndName_MouseUp);
-                    this.sBrowseWindow.Movable.Add(Owindow);
+                    window.Rectangle = new Rectangle(0, this.sBrowseWindow.GetNextMovableY() / AScale.Ratio, AScale.FullWidth(), 35);
+                    window.MouseUp += new AControl.MouseUpHandler(this.wndName_MouseUp);
+                    this.sBrowseWindow.Movable.Add(window);
                 }
                 this.sCloseWindow.Positioned = true;
             }

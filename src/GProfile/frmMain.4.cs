@@ -41,7 +41,7 @@ namespace GProfile
                 this.lblAddNumber.Owner = this;
                 this.lblAddNumber.AutoSize = true;
                 this.lblAddNumber.Font = this.stdFont;
-                this.lblAddNumber.Text = (Variables.Languages[154] as string);
+                this.lblAddNumber.Text = Variables.Languages[154];
 				this.txtAddNumber = new ACtrls.ATxtBox();
 				this.txtAddNumber.Owner = this;
 				// With nothing being edited the field starts empty; otherwise it shows the stored
@@ -74,7 +74,7 @@ namespace GProfile
 			// typed number. Focus echoes the same text back and renames nothing.
 			if (this.addnumberEditID != null && this.txtAddNumber.Text != this.addnumberEditID.Number)
 			{
-				this.addnumberEditID.Name = (Variables.Languages[153] as string);
+				this.addnumberEditID.Name = Variables.Languages[153];
 			}
 		}
 
@@ -89,7 +89,7 @@ namespace GProfile
 				contact = chooseContactDialog.SelectedContact;
 				// Yes takes the contact's display text as both number and name; No opens a second
 				// dialog so the user can pick one property of the same contact.
-				if (MessageBox.Show((Variables.Languages[156] as string), "G-Profile", MessageBoxButtons.YesNo, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button2) == DialogResult.Yes)
+				if (MessageBox.Show(Variables.Languages[156], "G-Profile", MessageBoxButtons.YesNo, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button2) == DialogResult.Yes)
 				{
 					this.txtAddNumber.Text = contact.ToString();
 					if (this.addnumberEditID == null)
@@ -105,10 +105,7 @@ namespace GProfile
 					chooseContactDialog = new ChooseContactDialog();
 					chooseContactDialog.Owner = this;
 					chooseContactDialog.ChoosePropertyOnly = true;
-					chooseContactDialog.RequiredProperties = new Microsoft.WindowsMobile.PocketOutlook.ContactProperty[]
-						{
-							(Microsoft.WindowsMobile.PocketOutlook.ContactProperty)402653215
-						};
+					chooseContactDialog.RequiredProperties = new ContactProperty[] { ContactProperty.AllPhone };
 					// The property dialog is preset to the contact chosen in the first dialog, so
 					// the user only picks a value, not a person again.
 					chooseContactDialog.SelectedContact = contact;
@@ -214,29 +211,29 @@ namespace GProfile
 				this.chkAddProfile = new ACtrls.ARadio();
                 this.chkAddProfile.Owner = this;
                 this.chkAddProfile.Checked = true;
-                this.chkAddProfile.Text = (Variables.Languages[159] as string);
+                this.chkAddProfile.Text = Variables.Languages[159];
 				this.chkAddProfile.CheckedChanged += new ACtrls.ARadio.CheckedChangedHandler(this.chkAddProfile_CheckedChanged);
 				this.chkCopyProfile = new ACtrls.ARadio();
 				this.chkCopyProfile.Owner = this;
                 this.chkCopyProfile.Checked = false;
-                this.chkCopyProfile.Text = (Variables.Languages[158] as string);
+                this.chkCopyProfile.Text = Variables.Languages[158];
 				this.chkCopyProfile.CheckedChanged += new ACtrls.ARadio.CheckedChangedHandler(this.chkAddProfile_CheckedChanged);
 				this.drpAddProfile = new ACtrls.ADropDown();
 				this.drpAddProfile.Owner = this;
-				// num keeps the index of the profile with ID 999, or stays 0 so the first item is
-				// selected when no such profile exists.
-				int num = 0, Count = 0;
+				// selected keeps the index of the profile with ID 999, or stays 0 so the first item
+				// is selected when no such profile exists.
+				int selected = 0, Count = 0;
 				foreach (AProfileItem current in this.sMain.Movable)
 				{
 					// IDs are shown padded to three digits, for example 7 as "007".
 					this.drpAddProfile.Items.Add(new ACtrls.ADropDown.ADropDownItem(current.Profile.ID.ToString("000"), current.Profile.Name));
                     if (current.Profile.ID == 999)
                     {
-                        num = Count;
+                        selected = Count;
                     }
                     Count++;
 				}
-				this.drpAddProfile.SelectedIndex = num;
+				this.drpAddProfile.SelectedIndex = selected;
 				// The copy list is visible only while the copy option is checked, matching the
 				// radio defaults above.
 				this.drpAddProfile.Visible = this.chkCopyProfile.Checked;
@@ -341,7 +338,7 @@ namespace GProfile
                 this.lblChooseProgram.Owner = this;
                 this.lblChooseProgram.AutoSize = true;
                 this.lblChooseProgram.Font = this.stdFont;
-                this.lblChooseProgram.Text = (Variables.Languages[38] as string);
+                this.lblChooseProgram.Text = Variables.Languages[38];
 				this.txtChooseProgram = new ACtrls.ATxtBox();
 				this.txtChooseProgram.Owner = this;
 				// A new launch entry starts with empty program and argument fields; an edited one
@@ -365,7 +362,7 @@ namespace GProfile
 				this.lblArguments.Owner = this;
 				this.lblArguments.AutoSize = true;
 				this.lblArguments.Font = this.stdFont;
-                this.lblArguments.Text = (Variables.Languages[39] as string);
+                this.lblArguments.Text = Variables.Languages[39];
 				this.txtArguments = new ACtrls.ATxtBox();
 				this.txtArguments.Owner = this;
 				if (this.launchEditID == null)
@@ -386,18 +383,10 @@ namespace GProfile
 
 		private void btnBrowseLaunch_MouseUp(object sender, MouseEventArgs e, bool Movable)
 		{
-			string title = "Select a file";
-			GapiDrawNet.GapiSurface Wallpaper = this.Wallpaper;
-			GapiDrawNet.GapiDisplay Display = this.Display;
-			frmMain baseForm = this;
 			// A single "*" lets the file dialog list files of any extension.
-			string[] extensions = new string[]
-				{
-					"*"
-				};
-			frmOpen frmOpen = new frmOpen(title, Wallpaper, Display, baseForm, extensions, false, false, false, "");
-			frmOpen.ShowDialog();
-			frmOpen.Dispose();
+			frmOpen frmO = new frmOpen("Select a file", Wallpaper, Display, this, new string[] { "*" }, false, false, false, "");
+			frmO.ShowDialog();
+			frmO.Dispose();
 		}
 
 		private void PosLaunchWindow()
@@ -467,7 +456,7 @@ namespace GProfile
                 this.lblCloseWindow.Owner = this;
                 this.lblCloseWindow.AutoSize = true;
                 this.lblCloseWindow.Font = this.stdFont;
-                this.lblCloseWindow.Text = (Variables.Languages[34] as string);
+                this.lblCloseWindow.Text = Variables.Languages[34];
 				this.txtCloseWindow = new ACtrls.ATxtBox();
 				this.txtCloseWindow.Owner = this;
 				// One stored name fills only one of the two fields: the window field when
@@ -496,7 +485,7 @@ namespace GProfile
 				this.lblKillProc.Owner = this;
 				this.lblKillProc.AutoSize = true;
 				this.lblKillProc.Font = this.stdFont;
-                this.lblKillProc.Text = (Variables.Languages[35] as string);
+                this.lblKillProc.Text = Variables.Languages[35];
 				this.txtKillProc = new ACtrls.ATxtBox();
 				this.txtKillProc.Owner = this;
 				// This is the reverse test of the window field, so the two fields are never filled
@@ -519,17 +508,9 @@ namespace GProfile
 
 		private void btnBrowseProc_MouseUp(object sender, MouseEventArgs e, bool Movable)
 		{
-			string title = "Select a file";
-			GapiDrawNet.GapiSurface Wallpaper = this.Wallpaper;
-			GapiDrawNet.GapiDisplay Display = this.Display;
-			frmMain baseForm = this;
-			string[] extensions = new string[]
-				{
-					"exe"
-				};
-			frmOpen frmOpen = new frmOpen(title, Wallpaper, Display, baseForm, extensions, false, false, false, "");
-			frmOpen.ShowDialog();
-			frmOpen.Dispose();
+			frmOpen frmO = new frmOpen("Select a file", Wallpaper, Display, this, new string[] { "exe" }, false, false, false, "");
+			frmO.ShowDialog();
+			frmO.Dispose();
 		}
 
 		private void btnBrowseWindow_MouseUp(object sender, MouseEventArgs e, bool Movable)
