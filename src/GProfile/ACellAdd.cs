@@ -69,32 +69,32 @@ namespace GProfile
 
                 // The frame reaches 4 scaled pixels out on the left and 2 above and below. There
                 // is no right edge, because the button closes the box.
-                GDRect rrr = new GDRect(rr.Left - AScale.Scale(4), rr.Top - AScale.Scale(2), rr.Left, rr.Bottom + AScale.Scale(2));
-                Surface.AlphaBlt(ref rrr, ATxtBox.Links);
+                GDRect left = new GDRect(rr.Left - AScale.Scale(4), rr.Top - AScale.Scale(2), rr.Left, rr.Bottom + AScale.Scale(2));
+                Surface.AlphaBlt(ref left, ATxtBox.Links);
 
-                GDRect rrrr = new GDRect(rr.Left, rr.Top - AScale.Scale(2), rr.Right - AScale.Scale(10), rr.Top);
-                Surface.AlphaBlt(ref rrrr, ATxtBox.Oben);
+                GDRect top = new GDRect(rr.Left, rr.Top - AScale.Scale(2), rr.Right - AScale.Scale(10), rr.Top);
+                Surface.AlphaBlt(ref top, ATxtBox.Oben);
 
 
-                GDRect rrrrr = new GDRect(rr.Left, rr.Bottom - AScale.Scale(1), rr.Right - AScale.Scale(10), rr.Bottom + AScale.Scale(2));
-                Surface.AlphaBlt(ref rrrrr, ATxtBox.Unten);
+                GDRect bottom = new GDRect(rr.Left, rr.Bottom - AScale.Scale(1), rr.Right - AScale.Scale(10), rr.Bottom + AScale.Scale(2));
+                Surface.AlphaBlt(ref bottom, ATxtBox.Unten);
 
 
                 // The button covers the right 28 scaled pixels. When unpressed, or pressed with no
                 // pressed image, ImgRight is shown; the pressed image appears only when it is
                 // loaded.
-                GDRect rrrrr3 = new GDRect(rr.Right - AScale.Scale(28), rr.Top - AScale.Scale(2), rr.Right, rr.Bottom + AScale.Scale(2));
+                GDRect button = new GDRect(rr.Right - AScale.Scale(28), rr.Top - AScale.Scale(2), rr.Right, rr.Bottom + AScale.Scale(2));
                 if (!Pressed || ImgRight_p == null)
                 {
                     if (ImgRight != null)
                     {
-                        Surface.AlphaBlt(ref rrrrr3, ImgRight);
+                        Surface.AlphaBlt(ref button, ImgRight);
                         return;
                     }
                 }
                 if (Pressed)
                 {
-                    if (ImgRight_p != null) Surface.AlphaBlt(ref rrrrr3, ImgRight_p);
+                    if (ImgRight_p != null) Surface.AlphaBlt(ref button, ImgRight_p);
                 }
             }
         }

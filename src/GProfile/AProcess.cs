@@ -25,7 +25,7 @@ namespace GProfile
 
         #region P/Invoke methods
 
-        const uint PROCESS_ALL_ACCESS = 2035711;
+        const uint PROCESS_ALL_ACCESS = 0x1F0FFF;
 
         [DllImport("toolhelp.DLL", SetLastError = true)]
         private static extern int Process32First(IntPtr handle, byte[] pe);

@@ -25,8 +25,8 @@ namespace GProfile
                 {
                     byte[] bdata = (byte[])rk.GetValue("Owner");
                     string s = Encoding.Unicode.GetString(bdata, 0, bdata.Length);
-                    strRes = s.TrimEnd(new char[] { (char)0x00 });
-                    if (strRes.Replace('\0', (char)0x61) != strRes)
+                    strRes = s.TrimEnd(new char[] { '\0' });
+                    if (strRes.Replace('\0', 'a') != strRes)
                     {
                         strRes = strRes.Substring(0, strRes.IndexOf('\0'));
                     }
