@@ -78,7 +78,7 @@ namespace ACtrls
 			// Make the textsize as big as possible
 			if (frm != null)
 			{
-				float textsize = (float)size.Size;
+				float textsize = size.Size;
 				// make sure it works the first time.
 				int height = lblSize.Height*2;
 

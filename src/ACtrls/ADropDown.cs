@@ -189,12 +189,7 @@ namespace ACtrls
 		}
 
 		public delegate void SelectedIndexChangedHandler(object sender);
-		private SelectedIndexChangedHandler ac;
-		public event SelectedIndexChangedHandler SelectedIndexChanged
-		{
-			add { this.ac = (SelectedIndexChangedHandler)Delegate.Combine(this.ac, value); }
-			remove { this.ac = (SelectedIndexChangedHandler)Delegate.Remove(this.ac, value); }
-		}
+		public event SelectedIndexChangedHandler SelectedIndexChanged;
 
 		public GapiSurface Background;
 		private Font fnt;
@@ -247,8 +242,8 @@ namespace ACtrls
 					selIndex = 0;
 				// Raised on every assignment, even when the index does not change, and before the
 				// display font below is refitted.
-				if (ac != null)
-					ac(this);
+				if (SelectedIndexChanged != null)
+					SelectedIndexChanged(this);
                                 // Refits the closed-box font so the new entry's text fits the box
                                 // width, using the height of "Lg" as the line height. Needs Owner
                                 // to be set.
@@ -316,17 +311,17 @@ namespace ACtrls
 			// Unscaled units, 30 per item. The list is capped at the screen height minus ObenUnten
 			// at top and bottom. Shorter lists are centred, e.g. FullHeight 320 and 5 items give
 			// height 150 and top 160 - 75 = 85.
-			int wdt =  AScale.FullHeight() - ObenUnten - ObenUnten;
-			if ((Items.Count * 30) < wdt)
+			int height =  AScale.FullHeight() - ObenUnten - ObenUnten;
+			if ((Items.Count * 30) < height)
 			{
-				wdt = (Items.Count * 30);
-				top = (AScale.FullHeight() / 2) - (wdt / 2);
+				height = (Items.Count * 30);
+				top = (AScale.FullHeight() / 2) - (height / 2);
 			}
 			sp.MovableRect = new Rectangle(
 			AScale.FullWidth() / 2 - 100,
 			top,
 			200,
-			wdt);
+			height);
 			if (Background != null)
 			{
 				ABackground bg = new ABackground();
@@ -350,7 +345,7 @@ namespace ACtrls
 				AScale.FullWidth() / 2 - 100,
 				top,
 				200,
-				wdt);
+				height);
 			sp.Sticky.Add(fr);
 			int i = 0;
 			foreach (ADropDownItem it in Items)

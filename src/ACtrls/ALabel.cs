@@ -121,7 +121,7 @@ namespace ACtrls
             set
             {
                 // Values outside the three cases leave the vertical alignment unchanged.
-                switch ((TextVAlignment)value)
+                switch (value)
                 {                    
                     case TextVAlignment.Bottom:
                     {
@@ -149,7 +149,7 @@ namespace ACtrls
         {
             set
             {
-                switch ((TextHAlignment)value)
+                switch (value)
                 {
                     case TextHAlignment.Right:
                     {

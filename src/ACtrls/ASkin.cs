@@ -128,8 +128,8 @@ namespace ACtrls
 			Bitmap FBmp = ABmp.ABitmap.Bmp(dstRect.Width,dstRect.Height);
 
 			string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
-			Type imagingFactoryType0 = Type.GetTypeFromCLSID(new System.Guid("327ABDA8-072B-11D3-9D7B-0000F81EF32E"));
-			IImagingFactory imagingFactory = (IImagingFactory)Activator.CreateInstance(imagingFactoryType0);
+			Type imagingFactoryType = Type.GetTypeFromCLSID(new System.Guid("327ABDA8-072B-11D3-9D7B-0000F81EF32E"));
+			IImagingFactory imagingFactory = (IImagingFactory)Activator.CreateInstance(imagingFactoryType);
 
 			System.IO.MemoryStream mstream = (System.IO.MemoryStream)Assembly.GetExecutingAssembly().GetManifestResourceStream(Resource);
 			// GetBuffer can be longer than the data, so the real length is passed separately as
@@ -155,8 +155,8 @@ namespace ACtrls
 		{
 			try
 			{
-				Type imagingFactoryType0 = Type.GetTypeFromCLSID(new System.Guid("327ABDA8-072B-11D3-9D7B-0000F81EF32E"));
-				IImagingFactory imagingFactory = (IImagingFactory)Activator.CreateInstance(imagingFactoryType0);
+				Type imagingFactoryType = Type.GetTypeFromCLSID(new System.Guid("327ABDA8-072B-11D3-9D7B-0000F81EF32E"));
+				IImagingFactory imagingFactory = (IImagingFactory)Activator.CreateInstance(imagingFactoryType);
 		
 
 				System.IO.MemoryStream mstream = (System.IO.MemoryStream)Assembly.GetExecutingAssembly().GetManifestResourceStream(Resource);
