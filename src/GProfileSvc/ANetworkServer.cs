@@ -64,21 +64,21 @@ namespace GProfileSvc
             // ObjectDisposedException is ignored.
             try
             {
-                Socket ss2 = (Socket)ar.AsyncState;
+                Socket listener = (Socket)ar.AsyncState;
                 Socket ssNew;
                 try
                 {
-                    ssNew = ss2.EndAccept(ar);
+                    ssNew = listener.EndAccept(ar);
                 }
                 catch (SocketException)
                 {
                     // A client that went away before it was accepted is dropped, and the server
                     // listens on.
-                    ss2.BeginAccept(new AsyncCallback(AcceptCallback), ss2);
+                    listener.BeginAccept(new AsyncCallback(AcceptCallback), listener);
                     return;
                 }
 
-                #region [ssListen.BeginAccepted]
+                #region [listener.BeginAccept]
                 bool loop = false;
                 int errorcnt = 0;
                 while (!loop)
@@ -87,7 +87,7 @@ namespace GProfileSvc
                     {
                         // Re-arm the accept before setting up this client, so later connections
                         // queue while this one is read.
-                        ss2.BeginAccept(new AsyncCallback(AcceptCallback), ss2);
+                        listener.BeginAccept(new AsyncCallback(AcceptCallback), listener);
 
                         loop = true;
                     }
