@@ -274,7 +274,7 @@ namespace GProfile
                     control.Visible = ((AChkBox) sender).Checked;
                 }
             }
-            base.Invalidate(sCondApptCat.MovableRect);
+            this.Invalidate(sCondApptCat.MovableRect);
         }
 
         /// <summary>
@@ -590,7 +590,7 @@ namespace GProfile
                 name.Selected = false;
             }
             ((AWindowName) sender).Selected = true;
-            base.Invalidate(this.sBrowseWindow.MovableRect);
+            this.Invalidate(this.sBrowseWindow.MovableRect);
         }
     }
 }
