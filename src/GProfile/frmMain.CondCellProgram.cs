@@ -199,7 +199,7 @@ namespace GProfile
                 {
                     // One row is built per calendar category. The check box is ticked when the
                     // condition being edited already names that category, and the switch carries
-                    // that category's Enabled exists.
+                    // that category's Enabled flag.
                     foreach (string str in categories)
                     {
                         bool known = false;
