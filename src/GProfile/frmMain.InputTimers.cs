@@ -283,10 +283,10 @@ namespace GProfile
 												k = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software\\syvarel\\G-Profile_v1" + last, true);
 												if(k != null)
 												{
-													// cur minus last leaves "\Sub", the new child path
+													// cur minus last and its "\" leaves "Sub", the new child path
 													// relative to the parent key just opened.
 													if(last.Length > 0)
-														k.CreateSubKey(cur.Remove(0, last.Length)).Close();
+														k.CreateSubKey(cur.Remove(0, last.Length + 1)).Close();
 													else
 														k.CreateSubKey(cur.Replace(@"\","")).Close();
 													k.Flush();

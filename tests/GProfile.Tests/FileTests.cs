@@ -89,6 +89,7 @@ namespace GProfile.Tests
         [Fact]
         public void ExportedSettingsComeBackOnImport()
         {
+            AppKey.Open("999").CreateSubKey("Programs").SetValue("0", "calc.exe|");
             using (App app = new App())
             {
                 app.Menu("options");
@@ -116,6 +117,7 @@ namespace GProfile.Tests
                 app.Tap("btnImport");
                 Assert.True(Device.Received("reload"));
                 Assert.Equal("Base", AppKey.Open("999").GetValue("Name"));
+                Assert.Equal("calc.exe|", AppKey.Open(@"999\Programs").GetValue("0"));
                 app.Until(() => app.Form.IsDisposed || !app.Form.Visible);
             }
         }
