@@ -177,7 +177,7 @@ namespace GProfile
 
                 this.clkStart = new AClock();
                 this.clkStart.Owner = this;
-                // The double cast through object throws InvalidCastException unless condAddEdit is
+                // The cast throws InvalidCastException unless condAddEdit is
                 // a time rule. Set condAddEdit to the rule being added or edited before this
                 // screen loads.
                 this.clkStart.Hour = ((AConditions.CTime)this.condAddEdit).StartHour;
